@@ -1,0 +1,51 @@
+namespace Melmeto.Csua.Mac.Auth
+{
+    using System;
+    using System.Linq;
+    using System.Net.Http;
+    using System.Net.Http.Headers;
+    using System.Net.Mail;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using Microsoft.Identity.Client;
+    using Microsoft.Extensions.Logging;
+
+    /// <summary>
+    /// Acquires tokens interactively through MSAL for the single user.read scope.
+    /// </summary>
+    internal sealed class Authenticator : IAuthenticator
+    {
+        private static readonly string[] Scopes = {"user.read"};
+        private readonly IPublicClientApplication _app;
+        private readonly IHttpClientFactory _httpClientFactory;
+        private readonly ILogger<Authenticator> _logger;
+
+        public Authenticator(IPublicClientApplication app, ILogger<Authenticator> logger, IHttpClientFactory httpClientFactory)
+        {
+            _app = app;
+            _logger = logger;
+            _httpClientFactory = httpClientFactory;
+        }
+
+        public async Task<AuthenticationResult> AcquireTokenAsync(
+            MailAddress address,
+            string authority,
+            CancellationToken cancel)
+        {
+            var accounts = await _app.GetAccountsAsync().ConfigureAwait(false);
+            // A cached account is matched by exact, case-sensitive username equality with the
+            // address. When one matches it is passed as a hint; otherwise the prompt starts with
+            // no account.
+            var account = accounts.FirstOrDefault(entry => entry.Username == address.Address);
+            
+            // Both branches always go through the interactive flow; the authority is applied on
+            // each call, not fixed on the application.
+            var result = account is not null
+                ? await _app.AcquireTokenInteractive(Scopes).WithAccount(account).WithAuthority(authority).ExecuteAsync(cancel)
+                    .ConfigureAwait(false)
+                : await _app.AcquireTokenInteractive(Scopes).WithAuthority(authority).ExecuteAsync(cancel).ConfigureAwait(false);
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Net.Mail;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Identity.Client;
+
+namespace Melmeto.Csua.Mac.Auth
+{
+    /// <summary>
+    /// Signs in the account behind a mail address with Microsoft.Identity.Client.
+    /// </summary>
+    internal interface IAuthenticator
+    {
+        /// <summary>
+        /// Cancellation is passed through to the sign-in.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        Task<AuthenticationResult> LoginAsync(MailAddress address, CancellationToken cancel);
+    }
+}

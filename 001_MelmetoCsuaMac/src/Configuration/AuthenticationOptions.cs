@@ -1,0 +1,12 @@
+namespace Melmeto.Csua.Mac.Configuration
+{
+    /// <summary>
+    /// Values bound from configuration; both stay null until bound.
+    /// </summary>
+    internal sealed class AuthenticationOptions
+    {
+        public string ClientId { get; set; } = default!;
+
+        public string RedirectUri { get; set; } = default!;
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+
+using Polly;
+
+namespace Melmeto.Csua.Mac.Http
+{
+  /// <summary>
+  /// It extends HttpRequestException, so handlers that catch that type also catch this. It carries
+  /// the status, the reason phrase and the server's error list.
+  /// </summary>
+  [Serializable]
+  internal class HttpStatusCodeException : HttpRequestException
+  {
+    public Context Context
+    {
+      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+      get;
+    }
+
+    public IReadOnlyCollection<string> Errors
+    {
+      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+      get;
+    }
+
+    public string Reason
+    {
+      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+      get;
+    }
+
+    public HttpStatusCode StatusCode
+    {
+      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+      get;
+    }
+  }
+}

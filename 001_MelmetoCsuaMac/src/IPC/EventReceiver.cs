@@ -1,0 +1,62 @@
+using System;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+
+using Newtonsoft.Json;
+using IPGlobalProperties = System.Net.NetworkInformation.IPGlobalProperties;
+
+namespace Melmeto.Csua.Mac.IPC
+{
+  /// <summary>
+  /// Each Receive call waits for one JSON event datagram. A sender must target Port to reach it.
+  /// </summary>
+  public sealed class EventReceiver : IDisposable
+  {
+    private readonly UdpClient _client;
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public EventReceiver()
+    {
+      // Bind to an OS allocated port
+      _client = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
+    }
+
+    /// <summary>
+    /// The bind asked for port 0, so this reports the port the OS actually assigned.
+    /// </summary>
+    public int Port
+    {
+      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+      get => ((IPEndPoint)_client.Client.LocalEndPoint).Port;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public async Task<SignatureUpdateEvent> Receive(TimeSpan receiveTimeout)
+    {
+      Task<UdpReceiveResult> receiveTask = _client.ReceiveAsync();
+
+      // The receive races a delay. The result is awaited only when the datagram arrived first; the
+      // pending receive is not cancelled.
+      Task completedTask = await Task.WhenAny(receiveTask, Task.Delay(receiveTimeout)).ConfigureAwait(continueOnCapturedContext: false);
+
+      if (completedTask != receiveTask)
+      {
+        throw new TimeoutException($"No event received within {receiveTimeout}");
+      }
+
+      UdpReceiveResult result = await receiveTask.ConfigureAwait(continueOnCapturedContext: false);
+
+      // The payload must be UTF-8 JSON, and a malformed datagram makes DeserializeObject throw.
+      return JsonConvert.DeserializeObject<SignatureUpdateEvent>(Encoding.UTF8.GetString(result.Buffer));
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public void Dispose()
+    {
+      _client.Dispose();
+    }
+  }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+
+using Newtonsoft.Json;
+
+namespace Melmeto.Csua.Mac.IPC
+{
+  /// <summary>
+  /// Sends to the port given at construction, from its own OS-assigned local port.
+  /// </summary>
+  internal sealed class EventSender : IDisposable
+  {
+    private readonly UdpClient _client;
+    private readonly int _port;
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public EventSender(int port)
+    {
+      _port = port;
+      // Bind to an OS allocated port
+      _client = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public void Dispose()
+    {
+      _client.Dispose();
+    }
+  }
+}

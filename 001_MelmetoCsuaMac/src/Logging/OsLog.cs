@@ -1,0 +1,36 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+using Melmeto.Csua.Mac.Extensions;
+
+namespace Melmeto.Csua.Mac.Logging
+{
+  [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", Justification = "Design choice")]
+  public sealed partial class OsLog : IOsLog
+  {
+    private readonly IntPtr _osLog;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public OsLog(string categoryName)
+    {
+      // The subsystem string is fixed, so the category name is the only thing that tells these
+      // logs apart.
+      _osLog = os_log_create("com.melmeto.csua.mac", categoryName);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Log(OsLogLevel osLogLevel, string message)
+    {
+      _ = os_log_type_enabled(_osLog, osLogLevel);
+
+      using (UTF8StringMarshaler marshal = new UTF8StringMarshaler(message))
+      {
+        // The native UTF-8 pointer is valid only inside this using block, so the call must finish
+        // within it.
+        os_log_with_type(_osLog, osLogLevel, marshal.GetNativePointer());
+      }
+    }
+  }
+}

@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+
+namespace Melmeto.Csua.Mac.MacMail
+{
+    /// <summary>
+    /// Reads Apple Mail archived values.
+    /// </summary>
+    public interface IArchiveAccessor
+    {
+        /// <summary>
+        /// Turns a ZVALUE blob into a string.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        string UnarchiveFromZValue(byte[] zValue);
+    }
+}

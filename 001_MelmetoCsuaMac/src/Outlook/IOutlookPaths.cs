@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+
+namespace Melmeto.Csua.Mac.Outlook
+{
+    /// <summary>
+    /// Locations of Outlook's preferences and profiles.
+    /// </summary>
+    interface IOutlookPaths
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        string GetOutlookPreferencesPath();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        string GetOutlookProfilesPath();
+    }
+}

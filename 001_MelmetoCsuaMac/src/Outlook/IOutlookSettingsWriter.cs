@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Melmeto.Csua.Mac.Outlook
+{
+    /// <summary>
+    /// Writes Outlook signature settings for one profile and its Hx accounts.
+    /// </summary>
+    internal interface IOutlookSettingsWriter
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        Task WriteSettingsAsync(OutlookProfile profile, IReadOnlyCollection<OutlookHxAccount> hxAccounts,
+            CancellationToken cancel);
+    }
+}

@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Melmeto.Csua.Mac.Outlook
+{
+    /// <summary>
+    /// Reads an attachment by its path relative to the profile.
+    /// </summary>
+    internal interface IOutlookSignatureAttachmentReader
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        Task<OutlookAttachment> ReadAttachmentAsync(OutlookProfile profile, string relativePath,
+            CancellationToken cancel);
+    }
+}

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using static System.IO.Path;
+
+namespace Melmeto.Csua.Mac.Outlook {
+    /// <summary>
+    /// A signature as stored in one profile: its HTML, image attachments and metadata, found by
+    /// record id and relative path.
+    /// </summary>
+    internal sealed class OutlookSignature {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public OutlookSignature(OutlookProfile profile, string relativePath, int recordId, string name, string html,
+                                IReadOnlyCollection<OutlookAttachment> attachments, SignatureMetadata metadata) {
+        }
+
+        /// <summary>
+        /// Absolute path built from the profile location and RelativePath, so it is tied to this
+        /// signature's profile.
+        /// </summary>
+        public string AbsolutePath {
+            [MethodImpl(MethodImplOptions.NoInlining)] get;
+        }
+
+        /// <summary>
+        /// Images referenced by the HTML; they are written and deleted as separate files.
+        /// </summary>
+        public IReadOnlyCollection<OutlookAttachment> Attachments {
+            [MethodImpl(MethodImplOptions.NoInlining)] get;
+        }
+
+        public string Html {
+            [MethodImpl(MethodImplOptions.NoInlining)] get;
+        }
+
+        public SignatureMetadata Metadata {
+            [MethodImpl(MethodImplOptions.NoInlining)] get;
+        }
+
+        public string Name {
+            [MethodImpl(MethodImplOptions.NoInlining)] get;
+        }
+
+        public OutlookProfile Profile {
+            [MethodImpl(MethodImplOptions.NoInlining)] get;
+        }
+
+        /// <summary>
+        /// The record id and relative path together identify the signature inside the profile's
+        /// data.
+        /// </summary>
+        public int RecordId {
+            [MethodImpl(MethodImplOptions.NoInlining)] get;
+        }
+
+        public string RelativePath {
+            [MethodImpl(MethodImplOptions.NoInlining)] get;
+        }
+    }
+}

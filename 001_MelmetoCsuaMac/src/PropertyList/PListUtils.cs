@@ -1,0 +1,9 @@
+namespace Melmeto.Csua.Mac.PropertyList
+{
+    /// <summary>
+    /// Helper methods for property lists.
+    /// </summary>
+    internal static class PListUtils
+    {
+    }
+}

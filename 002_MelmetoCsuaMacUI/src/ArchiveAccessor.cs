@@ -1,0 +1,17 @@
+using Melmeto.Csua.Mac.MacMail;
+
+namespace Melmeto.Csua.Mac.UI
+{
+    public sealed partial class ArchiveAccessor : IArchiveAccessor
+    {
+        private readonly IArchiver _archiver;
+
+        /// <summary>
+        /// Shares the archiver so all record identifiers are encoded one way.
+        /// </summary>
+        public ArchiveAccessor(IArchiver archiver)
+        {
+            _archiver = archiver;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Foundation;
+
+namespace Melmeto.Csua.Mac.UI
+{
+    public sealed partial class Archiver : IArchiver
+    {
+    }
+}
