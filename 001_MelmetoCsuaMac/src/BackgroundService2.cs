@@ -16,6 +16,34 @@ namespace Melmeto.Csua.Mac
 
         public virtual void Dispose()
         {
+            _stoppingCts?.Cancel();
+            _stoppingCts?.Dispose();
+        }
+
+        public virtual Task StartAsync(CancellationToken cancellationToken)
+        {
+            _stoppingCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+            _executingTask = ExecuteAsync(_stoppingCts.Token);
+
+            // A task that has already finished is returned so its failure reaches the host.
+            return _executingTask.IsCompleted ? _executingTask : Task.CompletedTask;
+        }
+
+        public virtual async Task StopAsync(CancellationToken cancellationToken)
+        {
+            if (_executingTask == null)
+            {
+                return;
+            }
+
+            try
+            {
+                _stoppingCts.Cancel();
+            }
+            finally
+            {
+                await Task.WhenAny(_executingTask, Task.Delay(Timeout.Infinite, cancellationToken)).ConfigureAwait(false);
+            }
         }
 
         /// <summary>

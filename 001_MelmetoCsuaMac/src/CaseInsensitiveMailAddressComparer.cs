@@ -14,5 +14,12 @@ namespace Melmeto.Csua.Mac
         private CaseInsensitiveMailAddressComparer()
         {
         }
+
+        public bool Equals(MailAddress x, MailAddress y)
+            => ReferenceEquals(x, y)
+               || (x is not null && y is not null && string.Equals(x.Address, y.Address, System.StringComparison.OrdinalIgnoreCase));
+
+        public int GetHashCode(MailAddress obj)
+            => obj is null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Address);
     }
 }

@@ -5,7 +5,8 @@ using Melmeto.Csua.Mac.Configuration;
 using Melmeto.Csua.Mac.Download;
 using Melmeto.Csua.Mac.GeoLocate;
 using Melmeto.Csua.Mac.IPC;
-using Melmeto.Csua.Mac.Log;
+using Melmeto.Csua.Mac.Logging;
+using Melmeto.Csua.Mac.Properties;
 using Melmeto.Csua.Mac.MacMail;
 using Melmeto.Csua.Mac.Outlook;
 using Microsoft.Extensions.Configuration;
@@ -27,10 +28,41 @@ namespace Melmeto.Csua.Mac
 
         public CsuaHost(string[] args, IMacInfo macInfo, Action<IServiceCollection> configureServices)
         {
+            _macInfo = macInfo;
+
+            try
+            {
+                _host = new HostBuilder()
+                    .ConfigureHostConfiguration(config => config.AddCommandLine(args))
+                    .ConfigureAppConfiguration(config => config
+                        .AddJsonFile(macInfo.AppSettingsPath, optional: false)
+                        .AddCommandLine(args))
+                    .ConfigureLogging((context, logging) => logging
+                        .AddConfiguration(context.Configuration.GetSection("Logging"))
+                        .ClearProviders()
+                        .AddProvider(new OsLogLoggerProvider()))
+                    .ConfigureServices((context, services) =>
+                    {
+                        services.AddSingleton<IHostLifetime, FakeLifetime>();
+                        services.AddCsuaServices(context.Configuration);
+                        configureServices(services);
+                    })
+                    .Build();
+            }
+            catch (Exception e)
+            {
+                using var provider = new OsLogLoggerProvider();
+                provider.CreateLogger(typeof(CsuaHost).FullName).LogCritical(e, Resources.UnableToCreateHost);
+                throw;
+            }
+
+            _logger = _host.Services.GetRequiredService<ILogger<CsuaHost>>();
         }
 
         public void Start()
         {
+            _logger.LogInformation(Resources.ServiceStarting);
+            _host.StartAsync().GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -42,6 +74,7 @@ namespace Melmeto.Csua.Mac
             _host.StopAsync().GetAwaiter().GetResult();
 
             _host.Dispose();
+            _logger.LogInformation(Resources.ServiceStopped);
         }
 
         /// <summary>
@@ -52,6 +85,12 @@ namespace Melmeto.Csua.Mac
             public FakeLifetime()
             {
             }
+
+            public System.Threading.Tasks.Task WaitForStartAsync(System.Threading.CancellationToken cancellationToken)
+                => System.Threading.Tasks.Task.CompletedTask;
+
+            public System.Threading.Tasks.Task StopAsync(System.Threading.CancellationToken cancellationToken)
+                => System.Threading.Tasks.Task.CompletedTask;
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Melmeto.Csua.Mac
 
         [DllImport(LibMelmeto, CallingConvention = CallingConvention.Cdecl)]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static extern void OsLogWithType(nint log, byte type, string message);
+        public static extern void OsLogWithType(nint log, byte type, nint message);
       
         /// <summary>
         /// Returns a CFString the caller must release with CFRelease; pass zero as reserved.

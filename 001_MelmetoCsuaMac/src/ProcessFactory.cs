@@ -5,5 +5,7 @@ namespace Melmeto.Csua.Mac
     /// </summary>
     internal sealed class ProcessFactory : IProcessFactory
     {
+        public System.Diagnostics.Process CreateProcess(System.Diagnostics.ProcessStartInfo startInfo)
+            => new System.Diagnostics.Process { StartInfo = startInfo };
     }
 }

@@ -13,6 +13,8 @@ namespace Melmeto.Csua.Mac
 
         public SignatureMetadata(Guid templateId, string address)
         {
+            _templateId = templateId;
+            _address = address;
         }
 
         public string Address => _address;

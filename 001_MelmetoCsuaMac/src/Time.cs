@@ -11,5 +11,8 @@ namespace Melmeto.Csua.Mac
         public static readonly DateTimeOffset MacEpoch = DateTimeOffset.FromUnixTimeSeconds(978307200);
         public DateTimeOffset Now => DateTimeOffset.Now;
         public DateTimeOffset UtcNow => DateTimeOffset.UtcNow;
+
+        public System.Threading.Tasks.Task Delay(TimeSpan delay, System.Threading.CancellationToken cancellationToken)
+            => System.Threading.Tasks.Task.Delay(delay, cancellationToken);
     }
 }

@@ -13,5 +13,11 @@ namespace Melmeto.Csua.Mac.UI
         {
             _archiver = archiver;
         }
+
+        /// <summary>
+        /// The text of the archived value; a list gives its items comma separated.
+        /// </summary>
+        public string UnarchiveFromZValue(byte[] zValue)
+            => _archiver.UnarchiveProperty<Foundation.NSObject>(Foundation.NSData.FromArray(zValue))?.ToString();
     }
 }

@@ -40,6 +40,8 @@ namespace Melmeto.Csua.Mac.UI
         [Export("initWithCoder:")]
         public ECRecordUID(NSCoder decoder)
         {
+            m_dataSourceSpec = decoder.DecodeObject(DataSourceSpecKey)?.ToString();
+            m_recordId = decoder.DecodeLong(RecordIdKey);
         }
 
         [Export("supportsSecureCoding")]
@@ -47,16 +49,20 @@ namespace Melmeto.Csua.Mac.UI
 
         public string DataSourceSpec
         {
+            get => m_dataSourceSpec;
             set => m_dataSourceSpec = value;
         }
 
         public long RecordId
         {
+            get => m_recordId;
             set => m_recordId = value;
         }
 
         public override void EncodeTo(NSCoder encoder)
         {
+            encoder.Encode(new NSString(m_dataSourceSpec), DataSourceSpecKey);
+            encoder.Encode(m_recordId, RecordIdKey);
         }
     }
 }

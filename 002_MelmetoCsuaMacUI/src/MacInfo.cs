@@ -1,4 +1,7 @@
+using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using Foundation;
 
 namespace Melmeto.Csua.Mac.UI;
 
@@ -17,15 +20,27 @@ internal sealed class MacInfo : IMacInfo
     [MethodImpl(MethodImplOptions.NoInlining)]
     public MacInfo()
     {
+        _version = typeof(MacInfo).Assembly.GetName().Version?.ToString(3) ?? string.Empty;
+        _appSettingsPath = Path.Combine(NSBundle.MainBundle.ResourcePath, "appsettings.json");
+        _macOsVersion = NSProcessInfo.ProcessInfo.OperatingSystemVersionString;
+        _outlookVersion = GetBundleVersion("/Applications/Microsoft Outlook.app");
+        _macMailVersion = GetBundleVersion("/System/Applications/Mail.app");
     }
 
-    public string CsuaVersion { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+    public string CsuaVersion { [MethodImpl(MethodImplOptions.NoInlining)] get => _version; }
 
-    public string AppSettingsPath { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+    public string AppSettingsPath { [MethodImpl(MethodImplOptions.NoInlining)] get => _appSettingsPath; }
 
-    public string OutlookVersion { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+    public string OutlookVersion { [MethodImpl(MethodImplOptions.NoInlining)] get => _outlookVersion; }
 
-    public string MacMailVersion { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+    public string MacMailVersion { [MethodImpl(MethodImplOptions.NoInlining)] get => _macMailVersion; }
 
-    public string MacOsVersion { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+    public string MacOsVersion { [MethodImpl(MethodImplOptions.NoInlining)] get => _macOsVersion; }
+
+    /// <summary>
+    /// The version in the app bundle's Info.plist; empty when the app is not installed.
+    /// </summary>
+    private static string GetBundleVersion(string bundlePath)
+        => NSDictionary.FromFile(Path.Combine(bundlePath, "Contents", "Info.plist"))?["CFBundleShortVersionString"]?.ToString()
+           ?? string.Empty;
 }

@@ -1,7 +1,11 @@
+using System;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using AppKit;
 using Melmeto.Csua.Mac.Logging;
 using Melmeto.Csua.Mac.MacMail;
+using Melmeto.Csua.Mac.Outlook;
+using Melmeto.Csua.Mac.PropertyList;
 using Foundation;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -24,7 +28,7 @@ public class AppDelegate : NSApplicationDelegate
 {
     private const string LogPrefix = "[Critical] [0] ";
     private readonly CsuaHost _host;
-    private readonly OsLog _log = new();
+    private readonly OsLog _log = new(nameof(AppDelegate));
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public AppDelegate()
@@ -33,7 +37,8 @@ public class AppDelegate : NSApplicationDelegate
 
         // The host gets only a configuration callback here. The same MacInfo instance is captured
         // and handed to the service collection.
-        _host = new CsuaHost(services => ConfigureServices(services, macInfo));
+        _host = new CsuaHost(Environment.GetCommandLineArgs().Skip(1).ToArray(), macInfo,
+            services => ConfigureServices(services, macInfo));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -43,13 +48,16 @@ public class AppDelegate : NSApplicationDelegate
             .AddSingleton<IPListEditor, PListEditor>()
             .AddSingleton<IImageResizer, ImageResizer>()
             .AddSingleton(macInfo)
+            .AddSingleton<IArchiver, Archiver>()
+            .AddSingleton<IArchiveAccessor, ArchiveAccessor>()
+            .AddSingleton<IOutlookProfilePreferencesEditor, OutlookProfilePreferencesEditor>()
             ;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void DidFinishLaunching(NSNotification notification)
     {
-        _log.Write(LogPrefix + "AppDelegate.DidFinishLaunching");
+        _log.Log(OsLogLevel.Fault, LogPrefix + "AppDelegate.DidFinishLaunching");
         // The host starts only once launching has finished, not in the constructor.
         _host.Start();
     }
@@ -57,6 +65,8 @@ public class AppDelegate : NSApplicationDelegate
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void WillTerminate(NSNotification notification)
     {
-        _log.Write(LogPrefix + "AppDelegate.WillTerminate");
+        _log.Log(OsLogLevel.Fault, LogPrefix + "AppDelegate.WillTerminate");
+        // Stopping the host lets the update service finish its pass and shut down gracefully.
+        _host.Stop();
     }
 }

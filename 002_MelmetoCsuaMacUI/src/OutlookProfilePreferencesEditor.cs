@@ -36,5 +36,9 @@ namespace Melmeto.Csua.Mac.UI
         {
             UpdatePreferences(path, preferences);
         }
+
+        public OutlookProfilePreferences LoadPreferences(string path) => throw new System.NotImplementedException();
+
+        private void UpdatePreferences(string path, OutlookProfilePreferences preferences) => throw new System.NotImplementedException();
     }
 }

@@ -1,7 +1,11 @@
 using System;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Melmeto.Csua.Mac.MacMail;
+using System.Xml;
+using System.Xml.Linq;
+using Foundation;
+using Melmeto.Csua.Mac.PropertyList;
 
 namespace Melmeto.Csua.Mac.UI;
 
@@ -15,7 +19,56 @@ internal sealed partial class PListEditor : IPListEditor
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Write(string path, PList plist)
     {
-        // The save format comes from the plist's own version.
-        Write(path, plist.Document, plist.Version.Format);
+        // The save format comes from the plist's own format.
+        Write(path, plist.Document, plist.Format);
+    }
+
+    /// <summary>
+    /// A binary, XML or ASCII property list, as an XML document that remembers its format.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public PList Parse(byte[] bytes)
+    {
+        var format = NSPropertyListFormat.Xml;
+        var value = NSPropertyListSerialization.PropertyListWithData(NSData.FromArray(bytes), ref format, out var error)
+                    ?? throw new FormatException(error?.LocalizedDescription);
+        var xml = format == NSPropertyListFormat.Xml
+            ? bytes
+            : NSPropertyListSerialization.DataWithPropertyList(value, NSPropertyListFormat.Xml, out _).ToArray();
+
+        using var reader = XmlReader.Create(new MemoryStream(xml), new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore });
+        return new PList(XDocument.Load(reader), (PListFormat)format, this);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public PList Read(string path) => Parse(File.ReadAllBytes(path));
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Edit(PList plist, Action<XDocument> edit) => edit(plist.Document);
+
+    /// <summary>
+    /// XML is written as the document stands; other formats are converted from it.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Write(string path, XDocument document, PListFormat format)
+    {
+        using var stream = new MemoryStream();
+
+        using (var writer = XmlWriter.Create(stream, new XmlWriterSettings { Encoding = Utf8NoBom, Indent = true }))
+        {
+            document.Save(writer);
+        }
+
+        var bytes = stream.ToArray();
+
+        if (format != PListFormat.Xml)
+        {
+            var xmlFormat = NSPropertyListFormat.Xml;
+            var value = NSPropertyListSerialization.PropertyListWithData(NSData.FromArray(bytes), ref xmlFormat, out var error)
+                        ?? throw new FormatException(error?.LocalizedDescription);
+            bytes = NSPropertyListSerialization.DataWithPropertyList(value, (NSPropertyListFormat)format, out _).ToArray();
+        }
+
+        File.WriteAllBytes(path, bytes);
     }
 }

@@ -9,6 +9,8 @@ namespace Melmeto.Csua.Mac.Auth
     using System.Threading.Tasks;
     using Microsoft.Identity.Client;
     using Microsoft.Extensions.Logging;
+    using Configuration;
+    using Properties;
 
     /// <summary>
     /// Acquires tokens interactively through MSAL for the single user.read scope.
@@ -19,12 +21,34 @@ namespace Melmeto.Csua.Mac.Auth
         private readonly IPublicClientApplication _app;
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly ILogger<Authenticator> _logger;
+        private readonly AuthenticationOptions _options;
 
-        public Authenticator(IPublicClientApplication app, ILogger<Authenticator> logger, IHttpClientFactory httpClientFactory)
+        public Authenticator(IPublicClientApplication app, ILogger<Authenticator> logger, IHttpClientFactory httpClientFactory, AuthenticationOptions options)
         {
             _app = app;
+            _options = options;
             _logger = logger;
             _httpClientFactory = httpClientFactory;
+        }
+
+        public async Task<AuthenticationResult> LoginAsync(MailAddress address, CancellationToken cancel)
+        {
+            _logger.LogInformation(Resources.PromptingForAuthentication, address.Address);
+
+            try
+            {
+                return await AcquireTokenAsync(address, _options.Authority, cancel).ConfigureAwait(false);
+            }
+            catch (MsalClientException e) when (e.ErrorCode == MsalError.AuthenticationCanceledError)
+            {
+                _logger.LogError(e, Resources.AuthenticationCanceled, address.Address);
+                throw;
+            }
+            catch (Exception e)
+            {
+                _logger.LogError(e, Resources.AuthenticationFailed, address.Address, e.Message);
+                throw;
+            }
         }
 
         public async Task<AuthenticationResult> AcquireTokenAsync(

@@ -10,4 +10,18 @@ namespace Melmeto.Csua.Mac.Backup
         [MethodImpl(MethodImplOptions.NoInlining)]
         void BackupSignatures();
     }
+
+    /// <summary>
+    /// Backs up the signatures of every Outlook profile.
+    /// </summary>
+    internal interface ISignatureBackupOutlook : ISignatureBackup
+    {
+    }
+
+    /// <summary>
+    /// Backs up the Apple Mail signature folders.
+    /// </summary>
+    internal interface ISignatureBackupMacMail : ISignatureBackup
+    {
+    }
 }

@@ -21,16 +21,38 @@ namespace Melmeto.Csua.Mac.Backup
         public void BackupSignatures()
         {
             // Each Apple Mail signature directory is visited in the order the paths provider
-            // returns them, with no archive passed.
+            // returns them, and zipped into a Csua-Backup folder beside it.
             foreach (var signaturePath in _macMailPaths.GetSignaturePaths())
             {
-                AddDirectoryToArchive(signaturePath, null);
+                try
+                {
+                    var backupPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(signaturePath).TrimEnd('/')), "Csua-Backup");
+                    var backupUri = Path.Combine(backupPath, $"{System.DateTime.Now:yyyyMMdd-HHmmss}.zip");
+
+                    Directory.CreateDirectory(backupPath);
+                    using (ZipArchive zip = ZipFile.Open(backupUri, ZipArchiveMode.Create))
+                    {
+                        AddDirectoryToArchive(signaturePath, zip);
+                    }
+
+                    _logging.LogInformation(Properties.Resources.SignaturesBackup, backupUri);
+                }
+                catch (System.Exception e)
+                {
+                    _logging.LogError(e, Properties.Resources.BackupSignaturesFailedMacMail, signaturePath);
+                    throw;
+                }
             }
         }
 
         private static void AddDirectoryToArchive(string path, ZipArchive archive)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(path);
+
+            foreach (var file in directoryInfo.GetFiles("*", SearchOption.AllDirectories))
+            {
+                archive.CreateEntryFromFile(file.FullName, file.FullName, CompressionLevel.Optimal);
+            }
         }
     }
 }

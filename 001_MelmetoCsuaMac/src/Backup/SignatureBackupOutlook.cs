@@ -23,7 +23,15 @@ namespace Melmeto.Csua.Mac.Backup
         {
             foreach (var profilePath in _outlookPaths.GetProfilePaths())
             {
-                BackupSignaturesInProfile(profilePath);
+                try
+                {
+                    BackupSignaturesInProfile(profilePath);
+                }
+                catch (Exception e)
+                {
+                    _logging.LogError(e, Properties.Resources.BackupSignaturesFailedOutlook, profilePath);
+                    throw;
+                }
             }
         }
 
@@ -40,16 +48,22 @@ namespace Melmeto.Csua.Mac.Backup
 
             // The folder must exist before the zip is opened for writing.
             Directory.CreateDirectory(backupPath);
-            using ZipArchive zip = ZipFile.Open(backupUri, ZipArchiveMode.Create);
-            AddDirectoryToArchive(profilePath, zip);
+            using (ZipArchive zip = ZipFile.Open(backupUri, ZipArchiveMode.Create))
+            {
+                AddDirectoryToArchive(profilePath, zip);
+            }
+
+            _logging.LogInformation(Properties.Resources.SignaturesBackup, backupUri);
         }
 
         private static void AddDirectoryToArchive(string path, ZipArchive archive)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(path);
-            // Files are looked up with a pattern that includes a subfolder prefix, and every
-            // subdirectory is then searched recursively.
-            FileInfo[] files = directoryInfo.GetFiles("Signatures/*");
+            // Every subdirectory is searched recursively; files are taken from a Signatures folder
+            // and from the numbered folders directly inside it.
+            FileInfo[] files = directoryInfo.Name == "Signatures" || directoryInfo.Parent?.Name == "Signatures"
+                ? directoryInfo.GetFiles()
+                : Array.Empty<FileInfo>();
 
             foreach (var file in files)
             {

@@ -11,7 +11,7 @@ namespace Melmeto.Csua.Mac.Download
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public MachineInfo(IMacInfo macInfo, IReadOnlyCollection<string> macAddresses)
     {
-      OperatingSystemVersion = macInfo.OperatingSystemVersion.ToString();
+      OperatingSystemVersion = macInfo.MacOsVersion.ToString();
       OutlookVersion = macInfo.OutlookVersion;
       MacMailVersion = macInfo.MacMailVersion;
       // A null address list becomes empty, so MacAddresses is never null.

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 
@@ -14,6 +15,20 @@ namespace Melmeto.Csua.Mac.Download
     public MachineInfoProvider(IMacInfo macInfo)
     {
       _macInfo = macInfo;
+    }
+
+    /// <summary>
+    /// The hardware addresses of the machine's interfaces that have one, as hex digits.
+    /// </summary>
+    public MachineInfo GetMachineInfo()
+    {
+      var macAddresses = NetworkInterface.GetAllNetworkInterfaces()
+        .Select(networkInterface => networkInterface.GetPhysicalAddress().ToString())
+        .Where(address => address.Length > 0 && address.Any(digit => digit != '0'))
+        .Distinct()
+        .ToList();
+
+      return new MachineInfo(_macInfo, macAddresses);
     }
   }
 }

@@ -21,5 +21,9 @@ namespace Melmeto.Csua.Mac.Download
             _httpClientFactory = httpClientFactory;
             _macInfo = macInfo;
         }
+
+        public ISignatureServiceClient CreateSignatureServiceClient(string signatureServiceUri)
+            => new SignatureServiceClient(_httpClientFactory.CreateClient(HostBuilderExtensions.SignatureServiceClientName),
+                signatureServiceUri, _macInfo);
     }
 }

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 
 using Melmeto.Csua.Mac.Http;
@@ -26,6 +30,25 @@ namespace Melmeto.Csua.Mac.GeoLocate
     {
       _httpClientFactory = httpClientFactory;
       _cache = cache;
+      _geoLocateDataUri = new Uri(geoLocateOptions.GeoLocateDataUrl, UriKind.Absolute);
+      _absoluteExpirationRelativeToNow = geoLocateOptions.CacheExpiryDuration ?? DefaultCacheExpiryDuration;
+    }
+
+    private readonly Uri _geoLocateDataUri;
+
+    /// <summary>
+    /// The geo-location data is fetched once and cached; the domain is matched ignoring case.
+    /// </summary>
+    public async Task<Location> GetSignatureServiceLocationAsync(string domain, CancellationToken cancel)
+    {
+      var locations = await _cache.GetOrCreateAsync(_geoLocateDataUri, async entry =>
+      {
+        entry.AbsoluteExpirationRelativeToNow = _absoluteExpirationRelativeToNow;
+        return await _httpClientFactory.CreateClient().GetAsync<IReadOnlyCollection<Location>>(_geoLocateDataUri, cancel)
+          .ConfigureAwait(false);
+      }).ConfigureAwait(false);
+
+      return locations.FirstOrDefault(location => string.Equals(location.Domain, domain, StringComparison.OrdinalIgnoreCase));
     }
   }
 }

@@ -18,6 +18,19 @@ namespace Melmeto.Csua.Mac.Http
   internal static class HttpClientExtensions
   {
     /// <summary>
+    /// GETs the URI and reads the JSON reply as T; a non-success status throws HttpStatusCodeException.
+    /// </summary>
+    public static Task<T> GetAsync<T>(this HttpClient client, Uri uri, CancellationToken cancel)
+      => HttpExtensionsInternalAsync<T>(uri, client, cancel);
+
+    /// <summary>
+    /// POSTs the content as JSON and reads the JSON reply as T; a non-success status throws
+    /// HttpStatusCodeException.
+    /// </summary>
+    public static Task<T> PostAsync<T>(this HttpClient client, Uri uri, object content, CancellationToken cancel)
+      => HttpExtensionsInternalAsync<T>(uri, content, client, cancel);
+
+    /// <summary>
     /// Responses are read with this default-configured serializer, while request bodies go through
     /// JsonConvert, so global default settings apply only to requests.
     /// </summary>

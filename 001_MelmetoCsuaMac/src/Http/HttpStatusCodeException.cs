@@ -14,6 +14,15 @@ namespace Melmeto.Csua.Mac.Http
   [Serializable]
   internal class HttpStatusCodeException : HttpRequestException
   {
+    public HttpStatusCodeException(HttpStatusCode statusCode, string reason, string message, IReadOnlyCollection<string> errors, Context context = null)
+      : base(message, null, statusCode)
+    {
+      StatusCode = statusCode;
+      Reason = reason;
+      Errors = errors;
+      Context = context;
+    }
+
     public Context Context
     {
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -22,6 +22,15 @@ namespace Melmeto.Csua.Mac.IPC
       _client = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
     }
 
+    /// <summary>
+    /// Sends the event as one UTF-8 JSON datagram to the port on this machine.
+    /// </summary>
+    public void Send(SignatureUpdateEvent signatureUpdateEvent)
+    {
+      byte[] payload = System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(signatureUpdateEvent));
+      _client.Send(payload, payload.Length, new IPEndPoint(IPAddress.Loopback, _port));
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Dispose()
     {

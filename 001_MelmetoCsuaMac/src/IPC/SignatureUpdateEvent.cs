@@ -1,8 +1,8 @@
 namespace Melmeto.Csua.Mac.IPC
 {
   /// <summary>
-  /// The properties are write-only so that Json.NET can fill them when a received datagram is
-  /// deserialized.
+  /// Json.NET fills the properties when a received datagram is deserialized, and reads them when
+  /// one is sent.
   /// </summary>
   public sealed class SignatureUpdateEvent
   {
@@ -11,6 +11,7 @@ namespace Melmeto.Csua.Mac.IPC
 
     public string Error
     {
+      get => _error;
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       set
       {
@@ -20,6 +21,7 @@ namespace Melmeto.Csua.Mac.IPC
 
     public bool Success
     {
+      get => _success;
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       set
       {

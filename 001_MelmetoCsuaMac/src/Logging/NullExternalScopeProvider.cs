@@ -17,6 +17,8 @@ namespace Melmeto.Csua.Mac.Logging
 
         public static IExternalScopeProvider Instance => NullInstance;
 
+        IDisposable IExternalScopeProvider.Push(object state) => NullScope.Instance;
+
         void IExternalScopeProvider.ForEachScope<TState>(Action<object, TState> callback, TState state)
         {
         }

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-using Melmeto.Csua.Mac.Extensions;
+using static Melmeto.Csua.Mac.Native;
 
 namespace Melmeto.Csua.Mac.Logging
 {
@@ -21,15 +21,18 @@ namespace Melmeto.Csua.Mac.Logging
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool IsEnabled(OsLogLevel osLogLevel) => OsLogTypeEnabled(_osLog, (byte)osLogLevel);
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Log(OsLogLevel osLogLevel, string message)
     {
-      _ = os_log_type_enabled(_osLog, osLogLevel);
+      _ = OsLogTypeEnabled(_osLog, (byte)osLogLevel);
 
       using (UTF8StringMarshaler marshal = new UTF8StringMarshaler(message))
       {
         // The native UTF-8 pointer is valid only inside this using block, so the call must finish
         // within it.
-        os_log_with_type(_osLog, osLogLevel, marshal.GetNativePointer());
+        OsLogWithType(_osLog, (byte)osLogLevel, marshal.GetNativePointer());
       }
     }
   }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Microsoft.Extensions.Logging;
 
-using Melmeto.Csua.Mac.Extensions;
 
 namespace Melmeto.Csua.Mac.Logging
 {
@@ -23,6 +22,10 @@ namespace Melmeto.Csua.Mac.Logging
       _scopeProvider = scopeProvider;
       _osLog = osLog;
     }
+
+    public bool IsEnabled(LogLevel logLevel) => logLevel != LogLevel.None && _filter(_categoryName, logLevel);
+
+    public IDisposable BeginScope<TState>(TState state) => _scopeProvider?.Push(state) ?? NullScope.Instance;
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void WriteMessage(LogLevel logLevel, OsLogLevel osLogLevel, EventId eventId, string message, Exception exception)

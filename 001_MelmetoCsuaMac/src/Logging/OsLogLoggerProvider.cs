@@ -23,6 +23,21 @@ namespace Melmeto.Csua.Mac.Logging
       _filter = filter ?? ((category, logLevel) => logLevel >= Logger.MinimumLogLevel);
     }
 
+    public ILogger CreateLogger(string categoryName)
+    {
+      OsLog osLog;
+      lock (LogsLock)
+      {
+        if (!Logs.TryGetValue(categoryName, out osLog))
+        {
+          osLog = new OsLog(categoryName);
+          Logs.Add(categoryName, osLog);
+        }
+      }
+
+      return new OsLogLogger(categoryName, _filter, _scopeProvider ?? NullExternalScopeProvider.Instance, osLog);
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Dispose()
     {

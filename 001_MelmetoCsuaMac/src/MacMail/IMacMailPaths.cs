@@ -19,5 +19,11 @@ namespace Melmeto.Csua.Mac.MacMail
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         string GetSignaturesDirectory();
+
+        /// <summary>
+        /// Every Mail signatures folder on disk, one per Mail data version.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        System.Collections.Generic.IReadOnlyCollection<string> GetSignaturePaths();
     }
 }

@@ -38,5 +38,8 @@ namespace Melmeto.Csua.Mac.MacMail
             public string ZIDENTIFIER { set; private get; }
             public string ZUSERNAME { set; private get; }
         }
-    }
+    
+        public System.Collections.Generic.IReadOnlyCollection<MacMailAccount> GetAccounts() => throw new System.NotImplementedException();
+
+}
 }

@@ -70,6 +70,8 @@ namespace Melmeto.Csua.Mac.MacMail
             });
         }
 
+        public PList Load(string path) => _plistEditor.Read(path);
+
         public void Save(PList accountsMap, string path)
         {
             accountsMap.Save(path);

@@ -14,10 +14,10 @@ namespace Melmeto.Csua.Mac.MacMail
 
         public MacMailAddress(System.Net.Mail.MailAddress address) : base(address)
         {
-            // Addresses that start with OutlookHx, compared case-sensitively, count as OutlookHx;
+            // Addresses that start with OutlookHx, compared case-sensitively, count as Mac Outlook;
             // every other address counts as Apple Mail.
             _clientType = address.Address.StartsWith("OutlookHx", StringComparison.Ordinal)
-                ? ClientType.OutlookHx
+                ? ClientType.MacOutlook
                 : ClientType.MacMail;
         }
 

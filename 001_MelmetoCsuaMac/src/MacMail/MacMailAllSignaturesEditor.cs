@@ -23,12 +23,12 @@ namespace Melmeto.Csua.Mac.MacMail
         {
             _plistEditor.Edit(allSignatures, k =>
             {
-                k.UnpackSignature(out var signatureId, out var name, out var attachments, out var metadata);
+                signature.UnpackSignature(out var signatureId, out var name, out var attachments, out var metadata);
 
                 // The entry is added only when no string element matches the signature name after
                 // ToUpperSafe, so a second add with the same name makes no change. Attachment data
                 // is stored as Base64, and the metadata flags are stored as boolean strings.
-                k.Root.AddIfAbsent(new XElement(k.Key(signatureId.ToString()),
+                k.Root.AddIfAbsent(k.Key(signatureId.ToString()),
                     new XElement(k.Dict(
                         (k.Key(nameof(signature.Name)), new XElement(k.Value(signature.Name))),
                         (k.Key("Attachments"), new XElement(k.ArrayOf(k.Dicts(attachments.Select(_ =>
@@ -50,7 +50,7 @@ namespace Melmeto.Csua.Mac.MacMail
                                         new XElement(k.Value(metadata.IncludeForNew.AsBooleanString()))),
                                     (nameof(metadata.DefaultForNew),
                                         new XElement(k.Value(metadata.DefaultForNew.AsBooleanString())))
-                            ))))))),
+                            )))))),
                     s => s.Name.LocalName == "string"
                          && s.Value == signature.Name.ToUpperSafe());
             });
@@ -73,6 +73,13 @@ namespace Melmeto.Csua.Mac.MacMail
                 }
             });
         }
+
+        public string GetSignatureName(PList allSignatures, Guid signatureId)
+            => allSignatures.Document.Descendants("key")
+                .FirstOrDefault(key => key.Value == signatureId.ToString())
+                ?.ElementsAfterSelf().FirstOrDefault()?.ValueOf(nameof(MacMailSignature.Name))?.Value;
+
+        public PList Load(string path) => _plistEditor.Read(path);
 
         public void Save(PList allSignatures, string path)
         {

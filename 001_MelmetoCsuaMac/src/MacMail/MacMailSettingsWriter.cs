@@ -24,5 +24,8 @@ namespace Melmeto.Csua.Mac.MacMail
             _pListEditor = pListEditor;
             _macMailOptions = macMailOptions;
         }
-    }
+    
+        public System.Threading.Tasks.Task WriteSettingsAsync(System.Collections.Generic.IReadOnlyCollection<MacMailAccount> accounts, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+}
 }

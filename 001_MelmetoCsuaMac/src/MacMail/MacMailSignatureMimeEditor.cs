@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.Logging;
+using Melmeto.Csua.Mac.PropertyList;
 using MimeKit;
 
 namespace Melmeto.Csua.Mac.MacMail
@@ -79,5 +80,9 @@ namespace Melmeto.Csua.Mac.MacMail
         {
             File.Delete(signaturePath);
         }
-    }
+    
+        public bool TryGetSignature(string signaturesDirectory, Guid templateId, System.Net.Mail.MailAddress address,
+            PropertyList.PList allSignatures, out MacMailSignature existingSignature) => throw new System.NotImplementedException();
+
+}
 }

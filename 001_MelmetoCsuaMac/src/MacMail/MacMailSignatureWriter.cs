@@ -87,5 +87,8 @@ namespace Melmeto.Csua.Mac.MacMail
                 _accountsMapEditor.RemoveSignature(accountsMap, signatureId);
             }
         }
-    }
+    
+        public System.Threading.Tasks.Task WriteSignaturesAsync(IReadOnlyCollection<MacMailAccount> accounts, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+}
 }

@@ -12,5 +12,11 @@ namespace Melmeto.Csua.Mac.Outlook
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         string GetOutlookProfilesPath();
+
+        /// <summary>
+        /// Each profile's folder; none when Outlook has no profiles folder.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        System.Collections.Generic.IReadOnlyCollection<string> GetProfilePaths();
     }
 }

@@ -25,6 +25,14 @@ namespace Melmeto.Csua.Mac.Outlook
 		public OutlookAttachment(OutlookProfile profile, Guid blockId, byte[] content,
 			string contentType, string contentId, string name)
 		{
+			_profile = profile;
+			_blockId = blockId;
+			_content = content;
+			_contentType = contentType;
+			_contentId = contentId;
+			_name = name;
+			// Pictures live in the profile's data folder, as Outlook's database names them.
+			_relativePath = $"Signature Attachments/0/{blockId.ToString().ToUpperInvariant()}.olk15SigAttachment";
 		}
 
 		/// <summary>
@@ -32,28 +40,34 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public OutlookAttachment(OutlookProfile profile, Guid blockId, RenderedAttachment attachment)
+			: this(profile, blockId, attachment.Content, attachment.ContentType, attachment.ContentId, attachment.Name)
 		{
+			_contentSize = attachment.Content?.Length;
 		}
 
+		/// <summary>
+		/// The picture file under the profile's data folder.
+		/// </summary>
 		public string AbsolutePath
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
+			get => System.IO.Path.Combine(_profile.DataPath, _relativePath);
 		}
 
 		public Guid BlockId
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get;
+			[MethodImpl(MethodImplOptions.NoInlining)]get => _blockId;
 		}
 
 		public byte[] Content
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get;
+			[MethodImpl(MethodImplOptions.NoInlining)]get => _content;
 		}
 
 		public string ContentId
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]set { }
+			get => _contentId;
+			[MethodImpl(MethodImplOptions.NoInlining)]set => _contentId = value;
 		}
 
 		/// <summary>
@@ -61,22 +75,24 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// </summary>
 		public int? ContentSize
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]set { }
+			get => _contentSize;
+			[MethodImpl(MethodImplOptions.NoInlining)]set => _contentSize = value;
 		}
 
 		public string ContentType
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get;
+			[MethodImpl(MethodImplOptions.NoInlining)]get => _contentType;
 		}
 
 		public string Name
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]set { }
+			get => _name;
+			[MethodImpl(MethodImplOptions.NoInlining)]set => _name = value;
 		}
 
 		public OutlookProfile Profile
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get;
+			[MethodImpl(MethodImplOptions.NoInlining)]get => _profile;
 		}
 
 		/// <summary>
@@ -84,7 +100,7 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// </summary>
 		public string RelativePath
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get;
+			[MethodImpl(MethodImplOptions.NoInlining)]get => _relativePath;
 		}
 	}
 }

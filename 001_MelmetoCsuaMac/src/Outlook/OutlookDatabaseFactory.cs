@@ -14,6 +14,10 @@ namespace Melmeto.Csua.Mac.Outlook
 
 		public OutlookDatabaseFactory(ILogger<OutlookDatabase> logger, DbProviderFactory dbProviderFactory)
 		{
+			_logger = logger;
+			_dbProviderFactory = dbProviderFactory;
 		}
+
+		public IOutlookDatabase CreateDatabase(string path) => new OutlookDatabase(path, _logger, _dbProviderFactory);
 	}
 }

@@ -29,14 +29,16 @@ namespace Melmeto.Csua.Mac.Outlook
         /// </summary>
         public long? NewMessage
         {
+            get => _newMessage;
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
+            set => _newMessage = value;
         }
 
         public long? RepliesOrForwards
         {
+            get => _repliesOrForwards;
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
+            set => _repliesOrForwards = value;
         }
     }
 }

@@ -10,6 +10,8 @@ namespace Melmeto.Csua.Mac.Outlook {
     internal sealed class OutlookHxAccount : MailClientAddress {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookHxAccount() {
+            ClientType = ClientType.MacOutlook;
+            WrittenSignatures = new Dictionary<OutlookProfile, IReadOnlyCollection<OutlookSignature>>();
         }
 
         public override ClientType ClientType {

@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Mail;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Melmeto.Csua.Mac.PropertyList;
@@ -23,10 +28,39 @@ namespace Melmeto.Csua.Mac.Outlook {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookHxAccountLoader(ILogger<OutlookHxAccountLoader> logger, IOutlookPaths paths,
                                       IPListEditor pListEditor) {
+            _logger = logger;
+            _paths = paths;
+            _pListEditor = pListEditor;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static OutlookHxAccountLoader() {
+            KeyRegex = new Regex(@"^(?<address>[^\s@]+@[^\s@]+?)_(?:ActiveSyncExchange|Imap|Pop|O365)_HxS$",
+                RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        }
+
+        /// <summary>
+        /// One account per Hx account address named in Outlook's preferences; none when there are
+        /// no preferences.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IReadOnlyCollection<OutlookHxAccount> GetAccounts() {
+            var preferencesPath = _paths.GetOutlookPreferencesPath();
+
+            if (!File.Exists(preferencesPath)) {
+                return Array.Empty<OutlookHxAccount>();
+            }
+
+            var accounts = _pListEditor.Read(preferencesPath).Document.KeysAndStrings()
+                .Select(text => KeyRegex.Match(text))
+                .Where(match => match.Success)
+                .Select(match => match.Groups["address"].Value)
+                .Distinct(StringComparer.OrdinalIgnoreCase)
+                .Select(address => new OutlookHxAccount { Address = new MailAddress(address) })
+                .ToList();
+
+            _logger.LogInformation(Melmeto.Csua.Mac.Properties.Resources.OutlookHxAccountsFound, accounts.Count);
+            return accounts;
         }
     }
 }

@@ -29,21 +29,30 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// </summary>
         public int RecordId {
             [MethodImpl(MethodImplOptions.NoInlining)] set {
+                _recordId = value;
             }
         }
 
+        /// <summary>
+        /// The account's data file, relative to the profile's data folder.
+        /// </summary>
         public string RelativePath {
+            get => _relativePath;
             [MethodImpl(MethodImplOptions.NoInlining)] set {
+                _relativePath = value;
             }
         }
 
         public IReadOnlyCollection<OutlookSignature> WrittenSignatures {
+            get => _writtenSignatures;
             [MethodImpl(MethodImplOptions.NoInlining)] set {
+                _writtenSignatures = value;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookMailAccount() {
+            ClientType = ClientType.MacOutlook;
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// The same value covers both replies and forwards.
         /// </summary>
         public int? DefaultReply {
-            [MethodImpl(MethodImplOptions.NoInlining)] set => SetIntProperty(Tag.DefaultReplyFoward, value);
+            [MethodImpl(MethodImplOptions.NoInlining)] set => SetIntProperty(Tag.DefaultReply, value);
         }
 
         /// <summary>

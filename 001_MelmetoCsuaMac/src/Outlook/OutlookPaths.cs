@@ -11,6 +11,27 @@ namespace Melmeto.Csua.Mac.Outlook {
     internal sealed class OutlookPaths : IOutlookPaths {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookPaths() {
+            _home = GetEnvironmentVariable("HOME") ?? string.Empty;
         }
+
+        private readonly string _home;
+
+        /// <summary>
+        /// Outlook's own preferences, where its Hx accounts are listed.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetOutlookPreferencesPath()
+            => Combine(_home, "Library", "Containers", "com.microsoft.Outlook", "Data", "Library", "Preferences",
+                "com.microsoft.Outlook.plist");
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetOutlookProfilesPath()
+            => Combine(_home, "Library", "Group Containers", "UBF8T346G9.Office", "Outlook", "Outlook 15 Profiles");
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public System.Collections.Generic.IReadOnlyCollection<string> GetProfilePaths()
+            => System.IO.Directory.Exists(GetOutlookProfilesPath())
+                ? System.IO.Directory.GetDirectories(GetOutlookProfilesPath())
+                : System.Array.Empty<string>();
     }
 }

@@ -9,6 +9,13 @@ namespace Melmeto.Csua.Mac.Outlook {
     internal sealed class OutlookProfile {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookProfile(string path, IOutlookDatabase database, IReadOnlyCollection<OutlookMailAccount> accounts) {
+            ProfilePath = path;
+            Database = database;
+            Accounts = accounts;
+            Name = GetFileName(path.TrimEnd(DirectorySeparatorChar));
+            DataPath = Combine(path, "Data");
+            PreferencesPath = Combine(path, "ProfilePreferences.plist");
+            SignaturesPath = Combine(DataPath, "Signatures");
         }
 
         public IReadOnlyCollection<OutlookMailAccount> Accounts {

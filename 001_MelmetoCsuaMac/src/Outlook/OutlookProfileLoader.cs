@@ -22,6 +22,36 @@ namespace Melmeto.Csua.Mac.Outlook {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookProfileLoader(IOutlookPaths paths, IOutlookDatabaseFactory databaseFactory,
                                     ILogger<OutlookProfileLoader> logger) {
+            _paths = paths;
+            _databaseFactory = databaseFactory;
+            _logger = logger;
+        }
+
+        /// <summary>
+        /// One profile per folder that holds a database, with the accounts read from it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async System.Threading.Tasks.Task<System.Collections.Generic.IReadOnlyCollection<OutlookProfile>> LoadOutlookProfilesAsync(
+            System.Threading.CancellationToken cancel) {
+            var profiles = new System.Collections.Generic.List<OutlookProfile>();
+
+            foreach (var profilePath in _paths.GetProfilePaths()) {
+                var databasePath = Combine(profilePath, "Data", "Outlook.sqlite");
+
+                if (!File.Exists(databasePath)) {
+                    continue;
+                }
+
+                var database = _databaseFactory.CreateDatabase(databasePath);
+                var accounts = await database.GetUserAccountsAsync(cancel).ConfigureAwait(false);
+                profiles.Add(new OutlookProfile(profilePath, database, accounts));
+            }
+
+            if (profiles.Count == 0) {
+                _logger.LogWarning(Melmeto.Csua.Mac.Properties.Resources.OutlookProfilesNotFound);
+            }
+
+            return profiles;
         }
     }
 }

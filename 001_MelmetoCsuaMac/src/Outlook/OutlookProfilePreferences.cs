@@ -17,6 +17,7 @@ namespace Melmeto.Csua.Mac.Outlook {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookProfilePreferences() {
+            DefaultSignatures = new Dictionary<MailAddress, OutlookDefaultSignatures>();
         }
     }
 }

@@ -40,5 +40,8 @@ namespace Melmeto.Csua.Mac.Outlook {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteDefaults(OutlookProfile profile, IReadOnlyCollection<OutlookHxAccount> hxAccounts) {
         }
-    }
+    
+        public System.Threading.Tasks.Task WriteSettingsAsync(OutlookProfile profile, IReadOnlyCollection<OutlookHxAccount> hxAccounts, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+}
 }

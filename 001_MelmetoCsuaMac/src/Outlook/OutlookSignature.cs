@@ -11,6 +11,14 @@ namespace Melmeto.Csua.Mac.Outlook {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookSignature(OutlookProfile profile, string relativePath, int recordId, string name, string html,
                                 IReadOnlyCollection<OutlookAttachment> attachments, SignatureMetadata metadata) {
+            Profile = profile;
+            RelativePath = relativePath;
+            RecordId = recordId;
+            Name = name;
+            Html = html;
+            Attachments = attachments;
+            Metadata = metadata;
+            AbsolutePath = Combine(profile.DataPath, relativePath);
         }
 
         /// <summary>

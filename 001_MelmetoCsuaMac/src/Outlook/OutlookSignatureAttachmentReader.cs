@@ -11,5 +11,8 @@ namespace Melmeto.Csua.Mac.Outlook {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookSignatureAttachmentReader() {
         }
-    }
+    
+        public System.Threading.Tasks.Task<OutlookAttachment> ReadAttachmentAsync(OutlookProfile profile, string relativePath, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+}
 }

@@ -32,5 +32,8 @@ namespace Melmeto.Csua.Mac.Outlook {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DeleteSignatureAttachments(IReadOnlyCollection<string> attachmentAbsolutePaths) {
         }
-    }
+    
+        public System.Threading.Tasks.Task WriteAttachmentAsync(OutlookAttachment attachment, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+}
 }

@@ -24,5 +24,10 @@ namespace Melmeto.Csua.Mac.Outlook {
         public OutlookSignatureFileReader(ILogger<OutlookSignatureFileReader> logger,
                                           IOutlookSignatureAttachmentReader attachmentReader) {
         }
-    }
+    
+        public System.Threading.Tasks.Task<OutlookSignature?> FindSignatureAsync(OutlookProfile profile, MailAddress address, System.Guid templateId, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+        public System.Collections.Generic.IReadOnlyCollection<string> ListSignaturePaths(OutlookProfile profile, bool melmetoOnly) => throw new System.NotImplementedException();
+
+}
 }

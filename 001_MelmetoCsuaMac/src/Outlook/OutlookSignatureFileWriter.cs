@@ -22,5 +22,10 @@ namespace Melmeto.Csua.Mac.Outlook {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Write(Stream stream, OutlookSignature signature) {
         }
-    }
+    
+        public System.Threading.Tasks.Task DeleteSignatureAsync(string path, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+        public System.Threading.Tasks.Task WriteSignatureAsync(OutlookSignature signature, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+}
 }

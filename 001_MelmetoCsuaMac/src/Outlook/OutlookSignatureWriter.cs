@@ -51,7 +51,7 @@ namespace Melmeto.Csua.Mac.Outlook
         {
             var directory = new DirectoryInfo(Path.Combine
             (
-                profile.Root,
+                profile.ProfilePath,
                 "roamcache",
                 "MetadataFiles"
             ));
@@ -85,5 +85,8 @@ namespace Melmeto.Csua.Mac.Outlook
                 file.Delete();
             }
         }
-    }
+    
+        public System.Threading.Tasks.Task WriteSignaturesAsync(OutlookProfile profile, IReadOnlyCollection<OutlookHxAccount> hxAccounts, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+
+}
 }

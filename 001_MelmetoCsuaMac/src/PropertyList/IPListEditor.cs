@@ -15,5 +15,11 @@ namespace Melmeto.Csua.Mac.PropertyList
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void Write(string path, PList plist);
+
+        /// <summary>
+        /// Applies the change to the list's document in memory; Save or Write persists it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void Edit(PList plist, System.Action<System.Xml.Linq.XDocument> edit);
     }
 }
