@@ -1,5 +1,13 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Mail;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Melmeto.Csua.Mac.Outlook;
+using Melmeto.Csua.Mac.PropertyList;
 using Foundation;
 
 namespace Melmeto.Csua.Mac.UI
@@ -25,11 +33,16 @@ namespace Melmeto.Csua.Mac.UI
                 @"(?i)<key>\*\.([a-z0-9]{8}-[a-z0-9]{4}-[a-z0-9]{4}-[a-z0-9]{4}-[a-z0-9]{12}):(?:\w+\.)*"
                 + "(?:" + NewMessageKey + "|" + RepliesOrForwardsKey + ")" + KeySuffix + @"</key>");
 
-        private readonly IArchiver _archiver;
+        private const string AccountKey = "Account";
+        private const string RecordIdKey = "RecordId";
 
-        public OutlookProfilePreferencesEditor(IArchiver archiver)
+        private readonly IArchiver _archiver;
+        private readonly IPListEditor _pListEditor;
+
+        public OutlookProfilePreferencesEditor(IArchiver archiver, IPListEditor pListEditor)
         {
             _archiver = archiver;
+            _pListEditor = pListEditor;
         }
 
         public void SavePreferences(string path, OutlookProfilePreferences preferences)
@@ -37,8 +50,110 @@ namespace Melmeto.Csua.Mac.UI
             UpdatePreferences(path, preferences);
         }
 
-        public OutlookProfilePreferences LoadPreferences(string path) => throw new System.NotImplementedException();
+        /// <summary>
+        /// The default signatures that the preferences hold: each entry of the DefaultSignatures
+        /// dictionary whose key matches KeyRegex names its account and an archived record id.
+        /// </summary>
+        public OutlookProfilePreferences LoadPreferences(string path)
+        {
+            var preferences = new OutlookProfilePreferences();
 
-        private void UpdatePreferences(string path, OutlookProfilePreferences preferences) => throw new System.NotImplementedException();
+            if (!File.Exists(path))
+            {
+                return preferences;
+            }
+
+            foreach (var (key, entry) in DefaultSignatureEntries(GetDefaultSignatures(_pListEditor.Read(path).Document)))
+            {
+                var address = new MailAddress(entry.ValueOf(AccountKey).Value);
+                var recordUid = _archiver.UnarchiveProperty<ECRecordUID>(
+                    NSData.FromArray(Convert.FromBase64String(entry.ValueOf(RecordIdKey).Value)));
+
+                if (!preferences.DefaultSignatures.TryGetValue(address, out var defaults))
+                {
+                    defaults = preferences.DefaultSignatures[address] = new OutlookDefaultSignatures();
+                }
+
+                if (key.Value.EndsWith(NewMessageKey + KeySuffix, StringComparison.Ordinal))
+                {
+                    defaults.NewMessage = recordUid.RecordId;
+                }
+                else
+                {
+                    defaults.RepliesOrForwards = recordUid.RecordId;
+                }
+            }
+
+            return preferences;
+        }
+
+        /// <summary>
+        /// Replaces the default signature entries of the accounts in the preferences, keeping the
+        /// rest of the file, in the file's own format; a missing file is created as XML.
+        /// </summary>
+        private void UpdatePreferences(string path, OutlookProfilePreferences preferences)
+        {
+            var plist = File.Exists(path)
+                ? _pListEditor.Read(path)
+                : new PList(new XDocument(new XElement("plist", new XAttribute("version", "1.0"), new XElement("dict"))),
+                    PListFormat.Xml, _pListEditor);
+
+            _pListEditor.Edit(plist, document =>
+            {
+                var root = document.Root!.Element("dict")!;
+                var defaultSignatures = GetDefaultSignatures(document);
+
+                if (defaultSignatures is null)
+                {
+                    defaultSignatures = new XElement("dict");
+                    root.Add(new XElement("key", DefaultSignaturesKey), defaultSignatures);
+                }
+
+                foreach (var (address, defaults) in preferences.DefaultSignatures)
+                {
+                    foreach (var (key, entry) in DefaultSignatureEntries(defaultSignatures)
+                                 .Where(item => string.Equals(item.Entry.ValueOf(AccountKey)?.Value, address.Address,
+                                     StringComparison.OrdinalIgnoreCase))
+                                 .ToList())
+                    {
+                        key.Remove();
+                        entry.Remove();
+                    }
+
+                    AddEntry(defaultSignatures, address, NewMessageKey, defaults.NewMessage);
+                    AddEntry(defaultSignatures, address, RepliesOrForwardsKey, defaults.RepliesOrForwards);
+                }
+            });
+
+            plist.Save(path);
+        }
+
+        private void AddEntry(XElement defaultSignatures, MailAddress address, string kind, long? recordId)
+        {
+            if (recordId is null)
+            {
+                return;
+            }
+
+            // The account's id in the key is the same for the same address, so an update replaces it.
+            var accountId = new Guid(MD5.HashData(Encoding.UTF8.GetBytes(address.Address.ToLowerInvariant())));
+            var archived = _archiver.ArchiveProperty(new ECRecordUID { DataSourceSpec = DefaultDataSourceSpec, RecordId = recordId.Value });
+
+            defaultSignatures.Add(
+                new XElement("key", $"*.{accountId}:{kind}{KeySuffix}"),
+                new XElement("dict",
+                    new XElement("key", AccountKey), new XElement("string", address.Address),
+                    new XElement("key", RecordIdKey), new XElement("data", Convert.ToBase64String(archived.ToArray()))));
+        }
+
+        private static XElement GetDefaultSignatures(XDocument document)
+            => document.Root?.Element("dict")?.ValueOf(DefaultSignaturesKey);
+
+        private static (XElement Key, XElement Entry)[] DefaultSignatureEntries(XElement defaultSignatures)
+            => defaultSignatures?.Elements("key")
+                   .Where(key => KeyRegex.IsMatch(key.ToString()))
+                   .Select(key => (key, key.ElementsAfterSelf().First()))
+                   .ToArray()
+               ?? Array.Empty<(XElement, XElement)>();
     }
 }

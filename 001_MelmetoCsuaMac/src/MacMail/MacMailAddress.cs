@@ -26,6 +26,7 @@ namespace Melmeto.Csua.Mac.MacMail
         public IReadOnlyCollection<MacMailSignature> WrittenSignatures
         {
             // Null is rejected; pass an empty collection to mean that no signatures were written.
+            get => _writtenSignatures;
             set => _writtenSignatures = value ?? throw new ArgumentNullException(nameof(value));
         }
     }

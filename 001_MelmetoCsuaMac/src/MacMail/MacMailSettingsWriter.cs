@@ -1,4 +1,11 @@
+using System.Collections.Generic;
 using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Melmeto.Csua.Mac.Properties;
 using Melmeto.Csua.Mac.Configuration;
 using Microsoft.Extensions.Logging;
 
@@ -24,8 +31,69 @@ namespace Melmeto.Csua.Mac.MacMail
             _pListEditor = pListEditor;
             _macMailOptions = macMailOptions;
         }
+
+        /// <summary>
+        /// Writes where Mail places signatures and, for each account with written signatures, the
+        /// one the settings name as default for new messages into Mail's preferences.
+        /// </summary>
+        public Task WriteSettingsAsync(IReadOnlyCollection<MacMailAccount> accounts, CancellationToken cancel)
+        {
+            var path = _macMailPaths.GetPreferencesPlistFile();
+            var preferences = File.Exists(path)
+                ? _pListEditor.Read(path)
+                : new PList(new XDocument(new XElement("plist", new XAttribute("version", "1.0"), new XElement("dict"))),
+                    PListFormat.Binary, _pListEditor);
+
+            _pListEditor.Edit(preferences, document =>
+            {
+                var root = document.Root!.Element("dict")!;
+                SetValue(root, "SignaturePlacedAboveQuotedText", new XElement(_macMailOptions.SetSignatureAboveQuotedText ? "true" : "false"));
+                var selected = root.ValueOf("SignaturesSelected") ?? SetValue(root, "SignaturesSelected", new XElement("dict"));
+
+                foreach (var account in accounts)
+                {
+                    if (!account.EmailAddress.TryGetDownloadResult(out var response) || account.EmailAddress.WrittenSignatures is null
+                        || response.Settings?.DefaultNew is null)
+                    {
+                        continue;
+                    }
+
+                    var address = account.EmailAddress.Address.Address;
+                    var signature = account.EmailAddress.WrittenSignatures
+                        .FirstOrDefault(written => written.Metadata.TemplateId == response.Settings.DefaultNew);
+
+                    if (signature is null)
+                    {
+                        _logger.LogWarning(Resources.NoDefaultSignatureAppleMail, address);
+                        continue;
+                    }
+
+                    _logger.LogInformation(Resources.SettingDefaultSignatureAppleMail, address);
+                    SetValue(selected, account.Id, new XElement("string", signature.Id.ToString()));
+                }
+            });
+
+            preferences.Save(path);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Sets the dict's key to the value, replacing the value it had.
+        /// </summary>
+        private static XElement SetValue(XElement dict, string key, XElement value)
+        {
+            if (dict.Elements("key").FirstOrDefault(element => element.Value == key) is { } existing)
+            {
+                existing.ElementsAfterSelf().First().ReplaceWith(value);
+            }
+            else
+            {
+                dict.Add(new XElement("key", key), value);
+            }
+
+            return value;
+        }
     
-        public System.Threading.Tasks.Task WriteSettingsAsync(System.Collections.Generic.IReadOnlyCollection<MacMailAccount> accounts, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
 
 }
 }

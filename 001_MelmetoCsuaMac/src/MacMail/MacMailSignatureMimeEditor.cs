@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Mail;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -27,6 +29,13 @@ namespace Melmeto.Csua.Mac.MacMail
             | RegexOptions.IgnoreCase
             | RegexOptions.Multiline
         );
+
+        /// <summary>
+        /// Headers of this agent's signature files naming the template and the address they were
+        /// made for.
+        /// </summary>
+        public const string TemplateIdHeader = "X-Melmeto-Template-Id";
+        public const string AddressHeader = "X-Melmeto-Address";
 
         private readonly IMacMailAllSignaturesEditor _allSignaturesEditor;
         private readonly ILogger<MacMailSignatureMimeEditor> _logger;
@@ -57,7 +66,8 @@ namespace Melmeto.Csua.Mac.MacMail
             // Both parts use Base64 so that UTF-8 content survives transport.
             htmlPart.ContentTransferEncoding = ContentEncoding.Base64;
 
-            htmlPart.SetText(Encoding.UTF8, signature.Html);
+            // Pictures referenced by cid: become Mail's attachment OBJECT tags.
+            htmlPart.SetText(Encoding.UTF8, ImgRegex.Replace(signature.Html, ImgRegexReplacement));
 
             var plainPart = message.BodyParts.OfType<TextPart>()
                 .First(_ => _.ContentType.MimeType.Equals("text/plain", StringComparison.OrdinalIgnoreCase));
@@ -76,13 +86,51 @@ namespace Melmeto.Csua.Mac.MacMail
             File.Delete(Path.Combine(signaturesDirectory, $"{signature.Id}.mimed"));
         }
 
+        /// <summary>
+        /// This agent's signature file for the template and address, read back with its name from
+        /// AllSignatures, its HTML and its pictures.
+        /// </summary>
+        public bool TryGetSignature(string signaturesDirectory, Guid templateId, MailAddress address,
+            PropertyList.PList allSignatures, out MacMailSignature existingSignature)
+        {
+            existingSignature = null;
+
+            foreach (var path in Directory.Exists(signaturesDirectory) ? Directory.GetFiles(signaturesDirectory, "*.mimef") : Array.Empty<string>())
+            {
+                var message = MimeMessage.Load(path);
+
+                if (message.Headers[TemplateIdHeader] != templateId.ToString()
+                    || !string.Equals(message.Headers[AddressHeader], address.Address, StringComparison.OrdinalIgnoreCase)
+                    || !Guid.TryParse(Path.GetFileNameWithoutExtension(path), out var id))
+                {
+                    continue;
+                }
+
+                var html = message.BodyParts.OfType<TextPart>()
+                    .FirstOrDefault(part => part.ContentType.MimeType.Equals("text/html", StringComparison.OrdinalIgnoreCase))?.Text;
+                var attachments = new List<Download.RenderedAttachment>();
+
+                foreach (var part in message.BodyParts.OfType<MimePart>().Where(part => part is not TextPart))
+                {
+                    using var content = new MemoryStream();
+                    part.Content.DecodeTo(content);
+                    attachments.Add(new Download.RenderedAttachment(content.ToArray(), part.ContentType.MimeType, part.ContentId,
+                        part.FileName, true));
+                }
+
+                existingSignature = new MacMailSignature(id, _allSignaturesEditor.GetSignatureName(allSignatures, id), html,
+                    attachments, new SignatureMetadata(templateId, address.Address));
+                return true;
+            }
+
+            return false;
+        }
+
         public void RemoveSignature(string signaturePath)
         {
             File.Delete(signaturePath);
         }
     
-        public bool TryGetSignature(string signaturesDirectory, Guid templateId, System.Net.Mail.MailAddress address,
-            PropertyList.PList allSignatures, out MacMailSignature existingSignature) => throw new System.NotImplementedException();
 
 }
 }

@@ -11,6 +11,71 @@ namespace Melmeto.Csua.Mac.Outlook
 	/// </summary>
 	internal static class FileUtils
 	{
+		/// <summary>
+		/// Eight u32 values beginning 0x00000DD0, the four-letter type code and four more bytes.
+		/// </summary>
+		public const int HeaderLength = 40;
+
+		/// <summary>
+		/// A block id: 15 00 00 00, then the attachment's UUID.
+		/// </summary>
+		public static byte[] ToBlockId(Guid blockId)
+			=> new byte[] { 0x15, 0, 0, 0 }.Concat(blockId.ToByteArray(bigEndian: true)).ToArray();
+
+		public static Guid FromBlockId(byte[] blockId) => new Guid(blockId.AsSpan(4, 16), bigEndian: true);
+
+		public static void WriteHeader(Stream stream, int typeCode, int extra)
+		{
+			stream.Write(0x00000DD0u);
+
+			for (var index = 1; index < 8; index++)
+			{
+				stream.Write(0u);
+			}
+
+			stream.Write(typeCode);
+			stream.Write(extra);
+		}
+
+		/// <summary>
+		/// Reads the records that WriteProperties writes, to the end of the stream; a record whose
+		/// marker or checksum is wrong makes the data invalid.
+		/// </summary>
+		public static Dictionary<Tag, byte[]> ReadProperties(Stream stream)
+		{
+			var properties = new Dictionary<Tag, byte[]>();
+			var reader = new BinaryReader(stream);
+
+			while (stream.Position < stream.Length)
+			{
+				var marker = reader.ReadBytes(FileSignatures.Property.Length);
+				var length = reader.ReadInt32();
+				var crc = reader.ReadBytes(sizeof(uint));
+				var tag = (Tag)reader.ReadInt32();
+				var value = reader.ReadBytes(length);
+				reader.ReadByte();
+
+				if (!marker.SequenceEqual(FileSignatures.Property) || value.Length != length || !crc.SequenceEqual(OutlookCrc.Calculate(value)))
+				{
+					throw new InvalidDataException($"Bad property record {tag} at {stream.Position}.");
+				}
+
+				properties[tag] = value;
+			}
+
+			return properties;
+		}
+
+		/// <summary>
+		/// One block of records, length first, as a nested record (a table row) holds it.
+		/// </summary>
+		public static byte[] ToNestedRecord(IReadOnlyDictionary<Tag, byte[]> properties)
+		{
+			using var stream = new MemoryStream();
+			WriteProperties(stream, properties);
+			return stream.ToArray();
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void WriteProperties(Stream stream, IReadOnlyDictionary<Tag, byte[]> properties)
 		{

@@ -31,9 +31,14 @@ namespace Melmeto.Csua.Mac.Outlook
 			_contentType = contentType;
 			_contentId = contentId;
 			_name = name;
-			// Pictures live in the profile's data folder, as Outlook's database names them.
-			_relativePath = $"Signature Attachments/0/{blockId.ToString().ToUpperInvariant()}.olk15SigAttachment";
+			_relativePath = GetRelativePath(blockId);
 		}
+
+		/// <summary>
+		/// Pictures live in the profile's data folder, named by their block id.
+		/// </summary>
+		public static string GetRelativePath(Guid blockId)
+			=> $"Signature Attachments/0/{blockId.ToString().ToUpperInvariant()}.olk15SigAttachment";
 
 		/// <summary>
 		/// Builds the attachment from a downloaded and rendered signature attachment.

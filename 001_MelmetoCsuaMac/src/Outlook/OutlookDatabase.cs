@@ -139,7 +139,7 @@ namespace Melmeto.Csua.Mac.Outlook
         public async Task WriteAttachmentAsync(DbConnection connection, DbTransaction transaction, int signatureRecordId,
             OutlookAttachment attachment, CancellationToken cancel)
         {
-            var blockId = new byte[] { 0x15, 0, 0, 0 }.Concat(attachment.BlockId.ToByteArray(bigEndian: true)).ToArray();
+            var blockId = FileUtils.ToBlockId(attachment.BlockId);
 
             await using (var command = CreateCommand(connection, transaction,
                              "INSERT INTO Blocks (BlockID, BlockTag, PathToDataFile) VALUES (@blockId, @blockTag, @path)",

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -23,6 +26,26 @@ namespace Melmeto.Csua.Mac.Outlook {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookMailAccountFile(string absolutePath, ITime time) {
+            _absolutePath = absolutePath;
+            _time = time;
+
+            using var stream = File.OpenRead(absolutePath);
+            _header = new byte[FileUtils.HeaderLength];
+            stream.ReadExactly(_header);
+            _properties = FileUtils.ReadProperties(stream);
+            _versions = new Dictionary<Tag, byte[]>();
+
+            if (_properties.Remove(Tag.Version, out var version)) {
+                _version = BitConverter.ToInt64(version);
+            }
+
+            if (_properties.Remove(Tag.VersionTable, out var versionTable)) {
+                using var reader = new BinaryReader(new MemoryStream(versionTable));
+
+                while (reader.BaseStream.Position < reader.BaseStream.Length) {
+                    _versions[(Tag)reader.ReadInt32()] = reader.ReadBytes(sizeof(int));
+                }
+            }
         }
 
         /// <summary>
@@ -46,10 +69,33 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Save() {
+            var properties = new Dictionary<Tag, byte[]>(_properties) {
+                [Tag.Version] = BitConverter.GetBytes(_version + 1),
+                [Tag.VersionTable] = _versions.OrderBy(entry => entry.Key)
+                    .SelectMany(entry => BitConverter.GetBytes((int)entry.Key).Concat(entry.Value)).ToArray(),
+            };
+
+            using var stream = File.Create(_absolutePath);
+            stream.Write(_header);
+            FileUtils.WriteProperties(stream, properties);
         }
 
+        /// <summary>
+        /// A number sets the property, null removes it; either way the property's version goes up
+        /// and the modified time becomes now.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetIntProperty(Tag tag, int? value) {
+            if (value is int number) {
+                _properties[tag] = BitConverter.GetBytes(number);
+            }
+            else {
+                _properties.Remove(tag);
+            }
+
+            var version = _versions.TryGetValue(tag, out var current) ? BitConverter.ToInt32(current) : 0;
+            _versions[tag] = BitConverter.GetBytes(version + 1);
+            _properties[Tag.ModifiedTime] = BitConverter.GetBytes((_time.UtcNow - Time.MacEpoch).TotalSeconds);
         }
     }
 }

@@ -6,7 +6,10 @@ using System.IO;
 using System.Linq;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using Melmeto.Csua.Mac.Download;
+using Melmeto.Csua.Mac.Properties;
 using Microsoft.Extensions.Logging;
 
 namespace Melmeto.Csua.Mac.Outlook
@@ -86,7 +89,155 @@ namespace Melmeto.Csua.Mac.Outlook
             }
         }
     
-        public System.Threading.Tasks.Task WriteSignaturesAsync(OutlookProfile profile, IReadOnlyCollection<OutlookHxAccount> hxAccounts, System.Threading.CancellationToken cancel) => throw new System.NotImplementedException();
+        /// <summary>
+        /// Writes the downloaded signatures of the profile's accounts and of each Hx account, removes
+        /// this agent's signatures that the service no longer sends, and records what each account has.
+        /// </summary>
+        public async Task WriteSignaturesAsync(OutlookProfile profile, IReadOnlyCollection<OutlookHxAccount> hxAccounts,
+            CancellationToken cancel)
+        {
+            var keep = new HashSet<string>(StringComparer.Ordinal);
+            var removeAll = false;
+
+            foreach (var account in profile.Accounts)
+            {
+                var written = await WriteAccountSignaturesAsync(profile, account, keep, cancel).ConfigureAwait(false);
+
+                if (written is not null)
+                {
+                    account.WrittenSignatures = written.Value.Signatures;
+                    removeAll |= written.Value.RemoveExisting;
+                }
+                else
+                {
+                    account.LogNotUpdated(_logger, Resources.OutlookSignaturesNotUpdatedPostponed, Resources.OutlookSignaturesNotUpdatedError);
+                }
+            }
+
+            foreach (var account in hxAccounts)
+            {
+                var written = await WriteAccountSignaturesAsync(profile, account, keep, cancel).ConfigureAwait(false);
+
+                if (written is not null)
+                {
+                    account.WrittenSignatures[profile] = written.Value.Signatures;
+                    removeAll |= written.Value.RemoveExisting;
+                }
+                else
+                {
+                    account.LogNotUpdated(_logger, Resources.OutlookSignaturesNotUpdatedPostponedHx, Resources.OutlookSignaturesNotUpdatedErrorHx);
+                }
+            }
+
+            // This agent's signatures of the updated addresses that were not kept go; with
+            // RemoveExistingSignatures, every signature of the profile that was not kept goes.
+            var updated = profile.Accounts.Cast<MailClientAddress>().Concat(hxAccounts)
+                .Where(account => account.TryGetDownloadResult(out _))
+                .Select(account => account.Address.Address)
+                .ToHashSet(StringComparer.OrdinalIgnoreCase);
+
+            foreach (var path in _fileReader.ListSignaturePaths(profile, melmetoOnly: !removeAll))
+            {
+                var metadata = OutlookSignatureFileReader.ReadMetadata(path);
+
+                if (!keep.Contains(path) && (removeAll || updated.Contains(metadata.Address)))
+                {
+                    await RemoveSignatureAsync(profile, path, cancel).ConfigureAwait(false);
+                }
+            }
+
+            CleanOrphanedMetadataFiles(profile);
+        }
+
+        /// <summary>
+        /// Null when the account's download did not succeed, or writing failed (logged).
+        /// </summary>
+        private async Task<(IReadOnlyCollection<OutlookSignature> Signatures, bool RemoveExisting)?> WriteAccountSignaturesAsync(
+            OutlookProfile profile, MailClientAddress account, HashSet<string> keep, CancellationToken cancel)
+        {
+            if (!account.TryGetDownloadResult(out var response))
+            {
+                return null;
+            }
+
+            try
+            {
+                var written = new List<OutlookSignature>();
+
+                foreach (var rendered in response.Signatures ?? Array.Empty<RenderedSignature>())
+                {
+                    var signature = await WriteSignatureAsync(profile, account.Address, rendered, cancel).ConfigureAwait(false);
+                    keep.Add(signature.AbsolutePath);
+                    written.Add(signature);
+                }
+
+                return (written, response.Settings?.RemoveExistingSignatures == true);
+            }
+            catch (Exception e) when (e is not OperationCanceledException)
+            {
+                _logger.LogError(e, account is OutlookHxAccount ? Resources.OutlookSignaturesNotUpdatedErrorHx : Resources.OutlookSignaturesNotUpdatedError,
+                    account.Address.Address);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// An existing signature whose name, HTML and pictures are unchanged is left as it is;
+        /// otherwise it is replaced by a new file, its pictures and its rows, in one transaction.
+        /// </summary>
+        private async Task<OutlookSignature> WriteSignatureAsync(OutlookProfile profile, MailAddress address,
+            RenderedSignature rendered, CancellationToken cancel)
+        {
+            var body = rendered.Bodies.FirstOrDefault(item => item.ContentType == "text/html") ?? rendered.Bodies.First();
+            var html = EmbedImageRegex.Replace(body.Content, "$1");
+            var pictures = (rendered.Attachments ?? Array.Empty<RenderedAttachment>()).Where(attachment => attachment.Inline).ToList();
+            var existing = await _fileReader.FindSignatureAsync(profile, address, rendered.Id, cancel).ConfigureAwait(false);
+
+            if (existing is not null)
+            {
+                if (existing.Name == rendered.Name && existing.Html == html && existing.Attachments.Count == pictures.Count
+                    && existing.Attachments.Zip(pictures).All(pair => pair.First.Content.SequenceEqual(pair.Second.Content)))
+                {
+                    return existing;
+                }
+
+                await RemoveSignatureAsync(profile, existing.AbsolutePath, cancel).ConfigureAwait(false);
+            }
+
+            var attachments = pictures.Select(picture => new OutlookAttachment(profile, Guid.NewGuid(), picture)).ToList();
+            var relativePath = $"Signatures/0/{Guid.NewGuid().ToString().ToUpperInvariant()}{Constants.OutlookSignatureExtension}";
+            var (connection, transaction) = await profile.Database.BeginTransactionAsync(cancel).ConfigureAwait(false);
+
+            await using (connection)
+            await using (transaction)
+            {
+                var recordId = (int)await profile.Database.WriteSignatureAsync(connection, transaction, relativePath, cancel).ConfigureAwait(false);
+
+                foreach (var attachment in attachments)
+                {
+                    await profile.Database.WriteAttachmentAsync(connection, transaction, recordId, attachment, cancel).ConfigureAwait(false);
+                    await _attachmentWriter.WriteAttachmentAsync(attachment, cancel).ConfigureAwait(false);
+                }
+
+                var signature = new OutlookSignature(profile, relativePath, recordId, rendered.Name, html, attachments,
+                    new SignatureMetadata(rendered.Id, address.Address));
+                await _fileWriter.WriteSignatureAsync(signature, cancel).ConfigureAwait(false);
+                await transaction.CommitAsync(cancel).ConfigureAwait(false);
+                return signature;
+            }
+        }
+
+        /// <summary>
+        /// Removes a signature file with its metadata, its pictures and its database rows.
+        /// </summary>
+        private async Task RemoveSignatureAsync(OutlookProfile profile, string absolutePath, CancellationToken cancel)
+        {
+            var relativePath = Path.GetRelativePath(profile.DataPath, absolutePath);
+            var attachments = await profile.Database.GetAssociatedAttachmentFilesAsync(relativePath, cancel).ConfigureAwait(false);
+            await profile.Database.RemoveSignatureAsync(relativePath, cancel).ConfigureAwait(false);
+            _attachmentWriter.DeleteSignatureAttachments(attachments);
+            await _fileWriter.DeleteSignatureAsync(absolutePath, cancel).ConfigureAwait(false);
+        }
 
 }
 }
