@@ -44,5 +44,27 @@ namespace Melmeto.Csua.Mac
         {
             stream.Write(value, 0, value.Length);
         }
+
+        /// <summary>
+        /// A command of the connection, in the transaction when one is given, its values passed as
+        /// parameters.
+        /// </summary>
+        public static System.Data.Common.DbCommand CreateCommand(this System.Data.Common.DbConnection connection,
+            System.Data.Common.DbTransaction transaction, string sql, params (string Name, object Value)[] parameters)
+        {
+            var command = connection.CreateCommand();
+            command.Transaction = transaction;
+            command.CommandText = sql;
+
+            foreach (var (name, value) in parameters)
+            {
+                var parameter = command.CreateParameter();
+                parameter.ParameterName = name;
+                parameter.Value = value;
+                command.Parameters.Add(parameter);
+            }
+
+            return command;
+        }
     }
 }

@@ -61,7 +61,7 @@ namespace Melmeto.Csua.Mac.MacMail
             connection.Open();
 
             var records = new List<AccountRecord>();
-            using (var command = CreateCommand(connection,
+            using (var command = connection.CreateCommand(null,
                        "SELECT a.Z_PK, a.ZIDENTIFIER, a.ZUSERNAME FROM ZACCOUNT a JOIN ZACCOUNTTYPE t ON t.Z_PK = a.ZACCOUNTTYPE "
                        + "WHERE t.ZIDENTIFIER IN (@imap, @pop, @exchange) ORDER BY a.Z_PK",
                        ("@imap", MailAccountTypes[0]), ("@pop", MailAccountTypes[1]), ("@exchange", MailAccountTypes[2])))
@@ -90,25 +90,9 @@ namespace Melmeto.Csua.Mac.MacMail
         /// </summary>
         private string ReadIdentityEmailAddress(DbConnection connection, long owner)
         {
-            using var command = CreateCommand(connection, "SELECT ZVALUE FROM ZACCOUNTPROPERTY WHERE ZOWNER = @owner AND ZKEY = @key",
+            using var command = connection.CreateCommand(null, "SELECT ZVALUE FROM ZACCOUNTPROPERTY WHERE ZOWNER = @owner AND ZKEY = @key",
                 ("@owner", owner), ("@key", "IdentityEmailAddress"));
             return command.ExecuteScalar() is byte[] value ? _archiveAccessor.UnarchiveFromZValue(value) : null;
-        }
-
-        private static DbCommand CreateCommand(DbConnection connection, string sql, params (string Name, object Value)[] parameters)
-        {
-            var command = connection.CreateCommand();
-            command.CommandText = sql;
-
-            foreach (var (name, value) in parameters)
-            {
-                var parameter = command.CreateParameter();
-                parameter.ParameterName = name;
-                parameter.Value = value;
-                command.Parameters.Add(parameter);
-            }
-
-            return command;
         }
 
         /// <summary>

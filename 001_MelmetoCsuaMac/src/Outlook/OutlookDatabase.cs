@@ -62,7 +62,7 @@ namespace Melmeto.Csua.Mac.Outlook
         public async Task<IReadOnlyCollection<string>> GetAssociatedAttachmentFilesAsync(string signaturePath, CancellationToken cancellationToken)
         {
             await using var connection = await OpenAsync(cancellationToken).ConfigureAwait(false);
-            await using var command = CreateCommand(connection, null,
+            await using var command = connection.CreateCommand(null,
                 "SELECT b.PathToDataFile FROM Signatures s "
                 + "JOIN Signatures_OwnedBlocks o ON o.Record_RecordID = s.Record_RecordID "
                 + "JOIN Blocks b ON b.BlockID = o.BlockID WHERE s.PathToDataFile = @path",
@@ -84,7 +84,7 @@ namespace Melmeto.Csua.Mac.Outlook
         public async Task<IReadOnlyCollection<OutlookMailAccount>> GetUserAccountsAsync(CancellationToken cancellation)
         {
             await using var connection = await OpenAsync(cancellation).ConfigureAwait(false);
-            await using var command = CreateCommand(connection, null,
+            await using var command = connection.CreateCommand(null,
                 "SELECT Record_RecordID, PathToDataFile, Account_EmailAddress FROM AccountsMail "
                 + "UNION ALL SELECT Record_RecordID, PathToDataFile, Account_EmailAddress FROM AccountsExchange");
             await using var reader = await command.ExecuteReaderAsync(cancellation).ConfigureAwait(false);
@@ -123,7 +123,7 @@ namespace Melmeto.Csua.Mac.Outlook
                              "DELETE FROM Signatures WHERE PathToDataFile = @path",
                          })
                 {
-                    await using var command = CreateCommand(connection, transaction, sql, ("@path", Encode(path)));
+                    await using var command = connection.CreateCommand(transaction, sql, ("@path", Encode(path)));
                     await command.ExecuteNonQueryAsync(cancellation).ConfigureAwait(false);
                 }
 
@@ -141,14 +141,14 @@ namespace Melmeto.Csua.Mac.Outlook
         {
             var blockId = FileUtils.ToBlockId(attachment.BlockId);
 
-            await using (var command = CreateCommand(connection, transaction,
+            await using (var command = connection.CreateCommand(transaction,
                              "INSERT INTO Blocks (BlockID, BlockTag, PathToDataFile) VALUES (@blockId, @blockTag, @path)",
                              ("@blockId", blockId), ("@blockTag", AttachmentBlockTag), ("@path", Encode(attachment.RelativePath))))
             {
                 await command.ExecuteNonQueryAsync(cancel).ConfigureAwait(false);
             }
 
-            await using (var command = CreateCommand(connection, transaction,
+            await using (var command = connection.CreateCommand(transaction,
                              "INSERT INTO Signatures_OwnedBlocks (Record_RecordID, BlockID, BlockTag) VALUES (@recordId, @blockId, @blockTag)",
                              ("@recordId", signatureRecordId), ("@blockId", blockId), ("@blockTag", AttachmentBlockTag)))
             {
@@ -164,7 +164,7 @@ namespace Melmeto.Csua.Mac.Outlook
         public async Task<long> WriteSignatureAsync(DbConnection connection, DbTransaction transaction, string path,
             CancellationToken cancellation)
         {
-            await using var command = CreateCommand(connection, transaction,
+            await using var command = connection.CreateCommand(transaction,
                 "INSERT INTO Signatures (PathToDataFile) VALUES (@path); SELECT last_insert_rowid();", ("@path", Encode(path)));
             var recordId = Convert.ToInt64(await command.ExecuteScalarAsync(cancellation).ConfigureAwait(false));
             _logger.LogInformation(Resources.SignatureWrittenToOutlookDatabase, path);
@@ -177,24 +177,6 @@ namespace Melmeto.Csua.Mac.Outlook
             connection.ConnectionString = _connectionString;
             await connection.OpenAsync(cancel).ConfigureAwait(false);
             return connection;
-        }
-
-        private static DbCommand CreateCommand(DbConnection connection, DbTransaction transaction, string sql,
-            params (string Name, object Value)[] parameters)
-        {
-            var command = connection.CreateCommand();
-            command.Transaction = transaction;
-            command.CommandText = sql;
-
-            foreach (var (name, value) in parameters)
-            {
-                var parameter = command.CreateParameter();
-                parameter.ParameterName = name;
-                parameter.Value = value;
-                command.Parameters.Add(parameter);
-            }
-
-            return command;
         }
 
         /// <summary>
