@@ -93,10 +93,7 @@ namespace Melmeto.Csua.Mac.UI
         /// </summary>
         private void UpdatePreferences(string path, OutlookProfilePreferences preferences)
         {
-            var plist = File.Exists(path)
-                ? _pListEditor.Read(path)
-                : new PList(new XDocument(new XElement("plist", new XAttribute("version", "1.0"), new XElement("dict"))),
-                    PListFormat.Xml, _pListEditor);
+            var plist = _pListEditor.ReadOrCreate(path, PListFormat.Xml);
 
             _pListEditor.Edit(plist, document =>
             {

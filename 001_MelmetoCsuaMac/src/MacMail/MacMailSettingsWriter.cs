@@ -39,10 +39,7 @@ namespace Melmeto.Csua.Mac.MacMail
         public Task WriteSettingsAsync(IReadOnlyCollection<MacMailAccount> accounts, CancellationToken cancel)
         {
             var path = _macMailPaths.GetPreferencesPlistFile();
-            var preferences = File.Exists(path)
-                ? _pListEditor.Read(path)
-                : new PList(new XDocument(new XElement("plist", new XAttribute("version", "1.0"), new XElement("dict"))),
-                    PListFormat.Binary, _pListEditor);
+            var preferences = _pListEditor.ReadOrCreate(path, PListFormat.Binary);
 
             _pListEditor.Edit(preferences, document =>
             {

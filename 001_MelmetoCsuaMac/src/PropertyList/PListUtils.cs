@@ -24,6 +24,14 @@ namespace Melmeto.Csua.Mac.PropertyList
         public static XElement ValueOf(this XElement dict, string key)
             => dict.Elements("key").FirstOrDefault(element => element.Value == key)?.ElementsAfterSelf().FirstOrDefault();
 
+        /// <summary>
+        /// The list at the path, or a new one holding an empty dict, to be saved in the format given.
+        /// </summary>
+        public static PList ReadOrCreate(this IPListEditor editor, string path, PListFormat format)
+            => System.IO.File.Exists(path)
+                ? editor.Read(path)
+                : new PList(new XDocument(new XElement("plist", new XAttribute("version", "1.0"), new XElement("dict"))), format, editor);
+
         public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
         {
             foreach (var item in items.ToList())
