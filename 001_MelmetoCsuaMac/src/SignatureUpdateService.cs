@@ -67,8 +67,6 @@ namespace Melmeto.Csua.Mac
                     wait = FailureRetryDelay;
                 }
 
-                _logger.LogInformation("Next signature update in {0}.", wait);
-
                 try
                 {
                     await _time.Delay(wait, stoppingToken).ConfigureAwait(false);

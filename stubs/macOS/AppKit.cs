@@ -101,10 +101,6 @@ namespace AppKit
 
     public enum NSBitmapImageFileType : ulong
     {
-        Tiff = 0,
-        Bmp = 1,
-        Gif = 2,
-        Jpeg = 3,
         Png = 4,
     }
 
@@ -114,14 +110,11 @@ namespace AppKit
 
         public NSBitmapImageRep(NSData data) => _bitmap = SKBitmap.Decode(data.ToArray());
 
+        /// <summary>
+        /// PNG, the only file type that the app asks for.
+        /// </summary>
         public NSData RepresentationUsingTypeProperties(NSBitmapImageFileType fileType)
-            => NSData.FromArray(_bitmap.Encode(fileType switch
-            {
-                NSBitmapImageFileType.Jpeg => SKEncodedImageFormat.Jpeg,
-                NSBitmapImageFileType.Gif => SKEncodedImageFormat.Gif,
-                NSBitmapImageFileType.Bmp => SKEncodedImageFormat.Bmp,
-                _ => SKEncodedImageFormat.Png,
-            }, 90).ToArray());
+            => NSData.FromArray(_bitmap.Encode(SKEncodedImageFormat.Png, 90).ToArray());
 
         public override void Dispose() => _bitmap?.Dispose();
     }

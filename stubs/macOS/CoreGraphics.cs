@@ -3,7 +3,5 @@ namespace CoreGraphics
 {
     public readonly record struct CGSize(double Width, double Height);
 
-    public readonly record struct CGPoint(double X, double Y);
-
     public readonly record struct CGRect(double X, double Y, double Width, double Height);
 }

@@ -27,9 +27,9 @@ namespace Foundation
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property)]
     public sealed class ExportAttribute : Attribute
     {
-        public ExportAttribute(string selector) => Selector = selector;
-
-        public string Selector { get; }
+        public ExportAttribute(string selector)
+        {
+        }
     }
 
     public class NSObject : IDisposable
@@ -54,12 +54,6 @@ namespace Foundation
 
         internal NSNumber(PList.NSNumber value) => _value = value;
 
-        public static NSNumber FromInt64(long value) => new(new PList.NSNumber(value));
-
-        public long Int64Value => _value.ToLong();
-
-        internal PList.NSNumber Value => _value;
-
         public override string ToString() => _value.ToString();
     }
 
@@ -71,8 +65,6 @@ namespace Foundation
 
         public static NSData FromArray(byte[] bytes) => new((byte[])bytes.Clone());
 
-        public ulong Length => (ulong)_bytes.Length;
-
         public byte[] ToArray() => (byte[])_bytes.Clone();
     }
 
@@ -81,10 +73,6 @@ namespace Foundation
         private readonly NSObject[] _items;
 
         public NSArray(params NSObject[] items) => _items = items;
-
-        public nuint Count => (nuint)_items.Length;
-
-        public NSObject this[nuint index] => _items[index];
 
         /// <summary>
         /// The items' text, comma separated.
@@ -115,9 +103,9 @@ namespace Foundation
 
     public sealed class NSNotification : NSObject
     {
-        public NSNotification(string name) => Name = name;
-
-        public string Name { get; }
+        public NSNotification(string name)
+        {
+        }
     }
 
     public sealed class NSError : NSObject
@@ -125,8 +113,6 @@ namespace Foundation
         public NSError(string description) => LocalizedDescription = description;
 
         public string LocalizedDescription { get; }
-
-        public override string ToString() => LocalizedDescription;
     }
 
     public sealed class NSProcessInfo : NSObject
@@ -297,19 +283,6 @@ namespace Foundation
             {
                 case NSString text:
                     _objects.Add(new PList.NSString(text.ToString()));
-                    break;
-                case NSNumber number:
-                    _objects.Add(number.Value);
-                    break;
-                case NSData data:
-                    _objects.Add(new PList.NSData(data.ToArray()));
-                    break;
-                case NSArray array:
-                    var items = new PList.NSDictionary();
-                    _objects.Add(items);
-                    items["NS.objects"] = new PList.NSArray(Enumerable.Range(0, (int)array.Count)
-                        .Select(index => (PList.NSObject)Add(array[(nuint)index])).ToArray());
-                    items["$class"] = AddClass("NSArray", new[] { "NSArray", "NSObject" });
                     break;
                 case NSCoding coding:
                     var encoded = new PList.NSDictionary();

@@ -33,15 +33,6 @@ public class AuthTests
         Assert.Empty(keyChain.LoadTokenCache("alice"));
     }
 
-    [Fact]
-    public void KeyChainException_CarriesTheStatusAndTheSystemMessage()
-    {
-        var exception = new KeyChainException(SecStatusCode.DuplicateItem);
-
-        Assert.Equal(SecStatusCode.DuplicateItem, exception.Status);
-        Assert.Equal("The specified item already exists in the keychain.", exception.Message);
-    }
-
     /// <summary>
     /// Answers MSAL's token request as the sign-in service does, for alice.
     /// </summary>

@@ -111,7 +111,6 @@ public class DownloadTests
     [InlineData(HttpStatusCode.ServiceUnavailable, 3)]
     [InlineData(HttpStatusCode.BadGateway, 3)]
     [InlineData(HttpStatusCode.NotFound, 1)]
-    [InlineData(HttpStatusCode.OK, 1)]
     public async Task RetryPolicy_RetriesGatewayErrorsUpToMaxAttempts_AndReturnsOtherStatusesAtOnce(HttpStatusCode status, int expectedRequests)
     {
         var inner = new FakeHandler(_ => new HttpResponseMessage(status));

@@ -121,7 +121,5 @@ namespace Melmeto.Csua.Mac.MacMail
                 return new MacMailAccount { Id = ZIDENTIFIER, EmailAddress = new MacMailAddress(mailAddress) };
             }
         }
-    
-
-}
+    }
 }

@@ -90,7 +90,5 @@ namespace Melmeto.Csua.Mac.MacMail
 
             return value;
         }
-    
-
-}
+    }
 }

@@ -130,7 +130,5 @@ namespace Melmeto.Csua.Mac.MacMail
         {
             File.Delete(signaturePath);
         }
-    
-
-}
+    }
 }

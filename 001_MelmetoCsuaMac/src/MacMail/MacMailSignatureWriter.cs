@@ -240,7 +240,5 @@ namespace Melmeto.Csua.Mac.MacMail
                 _accountsMapEditor.RemoveSignature(accountsMap, signatureId);
             }
         }
-    
-
-}
+    }
 }

@@ -113,6 +113,5 @@ namespace Melmeto.Csua.Mac.Outlook {
 
             _preferencesEditor.SavePreferences(profile.PreferencesPath, preferences);
         }
-
-}
+    }
 }

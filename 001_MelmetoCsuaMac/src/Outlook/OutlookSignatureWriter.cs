@@ -238,6 +238,5 @@ namespace Melmeto.Csua.Mac.Outlook
             _attachmentWriter.DeleteSignatureAttachments(attachments);
             await _fileWriter.DeleteSignatureAsync(absolutePath, cancel).ConfigureAwait(false);
         }
-
-}
+    }
 }
