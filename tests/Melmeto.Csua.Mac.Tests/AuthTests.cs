@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Mail;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -56,7 +57,7 @@ public class AuthTests
     }
 
     [Fact]
-    public async Task TokenCache_WhatOneApplicationSavedInTheKeyChain_ANewOneReads()
+    public async Task TokenCache_WhatOneApplicationSavedInTheKeyChain_ANewOneReadsAndSignsInWith()
     {
         Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("csua-keychain-").FullName);
         using var first = TestSupport.CreateServices();
@@ -71,6 +72,8 @@ public class AuthTests
         var application = first.GetRequiredService<IPublicClientApplication>();
         var account = Assert.Single(await application.GetAccountsAsync());
         Assert.Equal("alice@example.com", account.Username);
+        var token = await first.GetRequiredService<IAuthenticator>().LoginAsync(new MailAddress("alice@example.com"), CancellationToken.None);
+        Assert.Equal("at", token.AccessToken);
         await application.RemoveAsync(account);
 
         using var second = TestSupport.CreateServices();

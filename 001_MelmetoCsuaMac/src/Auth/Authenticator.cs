@@ -13,7 +13,7 @@ namespace Melmeto.Csua.Mac.Auth
     using Properties;
 
     /// <summary>
-    /// Acquires tokens interactively through MSAL for the single user.read scope.
+    /// Acquires tokens through MSAL, silently or interactively, for the single user.read scope.
     /// </summary>
     internal sealed class Authenticator : IAuthenticator
     {
@@ -31,12 +31,33 @@ namespace Melmeto.Csua.Mac.Auth
             _httpClientFactory = httpClientFactory;
         }
 
+        /// <summary>
+        /// A cached account whose username is the address gets its token silently; the user is
+        /// prompted only when there is none or MSAL says that a user interface is required.
+        /// </summary>
         public async Task<AuthenticationResult> LoginAsync(MailAddress address, CancellationToken cancel)
         {
-            _logger.LogInformation(Resources.PromptingForAuthentication, address.Address);
-
             try
             {
+                var accounts = await _app.GetAccountsAsync().ConfigureAwait(false);
+                var account = accounts.FirstOrDefault(entry => entry.Username == address.Address);
+
+                if (account is not null)
+                {
+                    _logger.LogInformation(Resources.AcquiringSilentAuthToken);
+
+                    try
+                    {
+                        var result = await _app.AcquireTokenSilent(Scopes, account).ExecuteAsync(cancel).ConfigureAwait(false);
+                        _logger.LogInformation(Resources.AcquiredSilentAuthTokenOnBehalf, address.Address);
+                        return result;
+                    }
+                    catch (MsalUiRequiredException)
+                    {
+                    }
+                }
+
+                _logger.LogInformation(Resources.PromptingForAuthentication, address.Address);
                 return await AcquireTokenAsync(address, _options.Authority, cancel).ConfigureAwait(false);
             }
             catch (MsalClientException e) when (e.ErrorCode == MsalError.AuthenticationCanceledError)
