@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Mail;
@@ -66,8 +67,7 @@ namespace Melmeto.Csua.Mac.UI
             foreach (var (key, entry) in DefaultSignatureEntries(GetDefaultSignatures(_pListEditor.Read(path).Document)))
             {
                 var address = new MailAddress(entry.ValueOf(AccountKey).Value);
-                var recordUid = _archiver.UnarchiveProperty<ECRecordUID>(
-                    NSData.FromArray(Convert.FromBase64String(entry.ValueOf(RecordIdKey).Value)));
+                var recordUid = ReadRecordUid(entry);
 
                 if (!preferences.DefaultSignatures.TryGetValue(address, out var defaults))
                 {
@@ -88,7 +88,7 @@ namespace Melmeto.Csua.Mac.UI
         }
 
         /// <summary>
-        /// Replaces the default signature entries of the accounts in the preferences, keeping the
+        /// Writes the default signature entries of the accounts in the preferences, keeping the
         /// rest of the file, in the file's own format; a missing file is created as XML.
         /// </summary>
         private void UpdatePreferences(string path, OutlookProfilePreferences preferences)
@@ -108,31 +108,50 @@ namespace Melmeto.Csua.Mac.UI
 
                 foreach (var (address, defaults) in preferences.DefaultSignatures)
                 {
-                    foreach (var (key, entry) in DefaultSignatureEntries(defaultSignatures)
-                                 .Where(item => string.Equals(item.Entry.ValueOf(AccountKey)?.Value, address.Address,
-                                     StringComparison.OrdinalIgnoreCase))
-                                 .ToList())
-                    {
-                        key.Remove();
-                        entry.Remove();
-                    }
+                    var entries = DefaultSignatureEntries(defaultSignatures)
+                        .Where(item => string.Equals(item.Entry.ValueOf(AccountKey)?.Value, address.Address,
+                            StringComparison.OrdinalIgnoreCase))
+                        .ToList();
 
-                    AddEntry(defaultSignatures, address, NewMessageKey, defaults.NewMessage);
-                    AddEntry(defaultSignatures, address, RepliesOrForwardsKey, defaults.RepliesOrForwards);
+                    SetEntry(defaultSignatures, entries, address, NewMessageKey, defaults.NewMessage);
+                    SetEntry(defaultSignatures, entries, address, RepliesOrForwardsKey, defaults.RepliesOrForwards);
                 }
             });
 
             plist.Save(path);
         }
 
-        private void AddEntry(XElement defaultSignatures, MailAddress address, string kind, long? recordId)
+        /// <summary>
+        /// The address's entries of the kind keep their keys and get only a changed record id
+        /// written again; a new entry is added only where the address has none of the kind.
+        /// </summary>
+        private void SetEntry(XElement defaultSignatures, IReadOnlyCollection<(XElement Key, XElement Entry)> entries,
+            MailAddress address, string kind, long? recordId)
         {
             if (recordId is null)
             {
                 return;
             }
 
-            // The account's id in the key is the same for the same address, so an update replaces it.
+            var existing = entries.Where(item => item.Key.Value.EndsWith(kind + KeySuffix, StringComparison.Ordinal)).ToList();
+
+            foreach (var (_, entry) in existing)
+            {
+                var recordUid = ReadRecordUid(entry);
+
+                if (recordUid.RecordId != recordId)
+                {
+                    recordUid.RecordId = recordId.Value;
+                    entry.ValueOf(RecordIdKey).Value = Convert.ToBase64String(_archiver.ArchiveProperty(recordUid).ToArray());
+                }
+            }
+
+            if (existing.Count > 0)
+            {
+                return;
+            }
+
+            // The account's id in a new key is the same for the same address.
             var accountId = new Guid(MD5.HashData(Encoding.UTF8.GetBytes(address.Address.ToLowerInvariant())));
             var archived = _archiver.ArchiveProperty(new ECRecordUID { DataSourceSpec = DefaultDataSourceSpec, RecordId = recordId.Value });
 
@@ -142,6 +161,9 @@ namespace Melmeto.Csua.Mac.UI
                     new XElement("key", AccountKey), new XElement("string", address.Address),
                     new XElement("key", RecordIdKey), new XElement("data", Convert.ToBase64String(archived.ToArray()))));
         }
+
+        private ECRecordUID ReadRecordUid(XElement entry)
+            => _archiver.UnarchiveProperty<ECRecordUID>(NSData.FromArray(Convert.FromBase64String(entry.ValueOf(RecordIdKey).Value)));
 
         private static XElement GetDefaultSignatures(XDocument document)
             => document.Root?.Element("dict")?.ValueOf(DefaultSignaturesKey);

@@ -24,9 +24,17 @@ public class HxTests
         preferences.DefaultSignatures[new MailAddress("hx@example.com")] = new OutlookDefaultSignatures { NewMessage = 5, RepliesOrForwards = 6 };
 
         editor.SavePreferences(path, preferences);
+        // Outlook's own account id in the keys stays: unchanged entries and a changed record id alike.
+        var document = XDocument.Load(path);
+        var entryKeys = document.Descendants("key").Where(key => key.Value.StartsWith("*.")).ToList();
+        entryKeys.ForEach(key => key.Value = "*.99999999-8888-4777-8666-555555555555" + key.Value[key.Value.IndexOf(':')..]);
+        document.Save(path);
         preferences.DefaultSignatures[new MailAddress("hx@example.com")].RepliesOrForwards = 9;
         editor.SavePreferences(path, preferences);
         var loaded = editor.LoadPreferences(path);
+
+        Assert.Equal(entryKeys.Select(key => key.Value),
+            XDocument.Load(path).Descendants("key").Where(key => key.Value.StartsWith("*.")).Select(key => key.Value));
 
         var (address, defaults) = Assert.Single(loaded.DefaultSignatures);
         Assert.Equal("hx@example.com", address.Address);
