@@ -4,8 +4,8 @@ Mail would have left there, in the layout the agent reads (facts: shared FORMATS
 
 Outlook: one profile ("Main Profile") with its database and two account data files, one existing
 signature, and Outlook's preferences naming one Hx account. Apple Mail: an accounts database with
-mail accounts (archived addresses), a signatures folder with its two lists and one signature, and
-Mail's preferences.
+mail accounts (archived addresses), a signatures folder with the user's own signature and
+AccountsMap.plist (no AllSignatures.plist: the agent starts it), and Mail's preferences.
 
 usage: sample-library.py HOME
 """
@@ -98,8 +98,6 @@ signatures = os.path.join(library, "Mail", "V10", "MailData", "Signatures")
 own_id = str(uuid.uuid4()).upper()
 write(os.path.join(signatures, own_id + ".mailsignature"),
       b"Content-Type: text/html; charset=utf-8\r\nMime-Version: 1.0 (Mac OS X Mail 16.0)\r\n\r\n<div>Sent from my Mac</div>\r\n")
-write(os.path.join(signatures, "AllSignatures.plist"), plistlib.dumps(
-    [{"SignatureIsRich": False, "SignatureName": "My own", "SignatureUniqueId": own_id}]))
 write(os.path.join(signatures, "AccountsMap.plist"), plistlib.dumps({}))
 write(os.path.join(library, "Containers", "com.apple.mail", "Data", "Library", "Preferences", "com.apple.mail.plist"),
       plistlib.dumps({"SignaturePlacedAboveQuotedText": False, "SignaturesSelected": {}}, fmt=plistlib.FMT_BINARY))

@@ -29,16 +29,12 @@ internal sealed partial class PListEditor : IPListEditor
     [MethodImpl(MethodImplOptions.NoInlining)]
     public PList Parse(byte[] bytes)
     {
-        // An XML list is read as it stands, so entries beside its root value are kept.
         var format = NSPropertyListFormat.Xml;
-        var xml = bytes;
-
-        if (!Encoding.UTF8.GetString(bytes, 0, Math.Min(bytes.Length, 64)).TrimStart('\uFEFF', ' ', '\t', '\r', '\n').StartsWith('<'))
-        {
-            var value = NSPropertyListSerialization.PropertyListWithData(NSData.FromArray(bytes), ref format, out var error)
-                        ?? throw new FormatException(error?.LocalizedDescription);
-            xml = NSPropertyListSerialization.DataWithPropertyList(value, NSPropertyListFormat.Xml, out _).ToArray();
-        }
+        var value = NSPropertyListSerialization.PropertyListWithData(NSData.FromArray(bytes), ref format, out var error)
+                    ?? throw new FormatException(error?.LocalizedDescription);
+        var xml = format == NSPropertyListFormat.Xml
+            ? bytes
+            : NSPropertyListSerialization.DataWithPropertyList(value, NSPropertyListFormat.Xml, out _).ToArray();
 
         using var reader = XmlReader.Create(new MemoryStream(xml), new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore });
         return new PList(XDocument.Load(reader), (PListFormat)format, this);

@@ -28,7 +28,7 @@ public class HxTests
         var document = XDocument.Load(path);
         var entryKeys = document.Descendants("key").Where(key => key.Value.StartsWith("*.")).ToList();
         entryKeys.ForEach(key => key.Value = "*.99999999-8888-4777-8666-555555555555" + key.Value[key.Value.IndexOf(':')..]);
-        document.Save(path);
+        File.WriteAllText(path, document.ToString());
         preferences.DefaultSignatures[new MailAddress("hx@example.com")].RepliesOrForwards = 9;
         editor.SavePreferences(path, preferences);
         var loaded = editor.LoadPreferences(path);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Claunia.PropertyList;
 using Melmeto.Csua.Mac.MacMail;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
@@ -71,8 +72,10 @@ public class MacMailTests
         Assert.Single(second, file => file.EndsWith(".mailsignature"));
         var removed = first.Except(second).Select(Path.GetFileNameWithoutExtension).ToList();
         Assert.Equal(3, removed.Count);
-        var allSignatures = File.ReadAllText(Path.Combine(directory, "AllSignatures.plist"));
-        Assert.All(removed, id => Assert.DoesNotContain($"<key>{id}</key>", allSignatures));
+        // A property list with one keyed dict per signature written, and nothing beside them.
+        var allSignatures = Assert.IsType<NSDictionary>(PropertyListParser.Parse(Path.Combine(directory, "AllSignatures.plist")));
+        Assert.Equal(second.Where(file => file.EndsWith(".mimef")).Select(Path.GetFileNameWithoutExtension), allSignatures.Keys.Order());
+        Assert.All(allSignatures.Values, value => Assert.IsType<NSDictionary>(value));
     }
 
     [Fact]

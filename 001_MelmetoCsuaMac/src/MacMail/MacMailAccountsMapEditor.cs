@@ -70,7 +70,7 @@ namespace Melmeto.Csua.Mac.MacMail
             });
         }
 
-        public PList Load(string path) => _plistEditor.Read(path);
+        public PList Load(string path) => _plistEditor.ReadOrCreate(path, PListFormat.Xml);
 
         public void Save(PList accountsMap, string path)
         {

@@ -62,13 +62,14 @@ namespace Melmeto.Csua.Mac.MacMail
             {
                 var @this = file.Descendants();
 
-                // Only the key element is removed, and the value dict after it stays in place.
+                // The key element is removed with the value dict after it.
                 var allSignaturesDictKeyString = from element in @this
                     where element.Name == "key" && element.Value == signatureId.ToString()
                     select element;
 
                 foreach (var item in allSignaturesDictKeyString.ToList())
                 {
+                    item.ElementsAfterSelf().FirstOrDefault()?.Remove();
                     item.Remove();
                 }
             });
@@ -79,7 +80,7 @@ namespace Melmeto.Csua.Mac.MacMail
                 .FirstOrDefault(key => key.Value == signatureId.ToString())
                 ?.ElementsAfterSelf().FirstOrDefault()?.ValueOf(nameof(MacMailSignature.Name))?.Value;
 
-        public PList Load(string path) => _plistEditor.Read(path);
+        public PList Load(string path) => _plistEditor.ReadOrCreate(path, PListFormat.Xml);
 
         public void Save(PList allSignatures, string path)
         {

@@ -65,13 +65,14 @@ namespace Melmeto.Csua.Mac.PropertyList
             => entries.Select(entry => document.Dict(entry));
 
         /// <summary>
-        /// Adds the key and its value unless an element of the root already matches.
+        /// Adds the key and its value into the list's root value (the one element inside plist)
+        /// unless an element of the root already matches.
         /// </summary>
         public static void AddIfAbsent(this XElement root, XElement key, XElement value, Func<XElement, bool> exists)
         {
             if (!root.Descendants().Any(exists))
             {
-                root.Add(key, value);
+                root.Elements().First().Add(key, value);
             }
         }
 
