@@ -61,6 +61,9 @@ public class MacMailTests
         var home = TestSupport.CreateSampleHome();
         using var services = TestSupport.CreateServices();
         var directory = TestSupport.MailSignaturesPath(home);
+        var alice = services.GetRequiredService<IMacMailAccountLoader>().GetAccounts().First().Id;
+        File.WriteAllText(Path.Combine(directory, "AccountsMap.plist"), "<plist version=\"1.0\"><dict><key>accountsMap</key><dict><key>Accounts</key>"
+            + $"<dict><key>alice</key><dict><key>Id</key><string>{alice}</string><key>{alice}</key><dict/></dict></dict></dict></dict></plist>");
 
         await PassAsync(services);
         var first = Directory.GetFiles(directory).Order().ToList();
@@ -76,6 +79,12 @@ public class MacMailTests
         var allSignatures = Assert.IsType<NSDictionary>(PropertyListParser.Parse(Path.Combine(directory, "AllSignatures.plist")));
         Assert.Equal(second.Where(file => file.EndsWith(".mimef")).Select(Path.GetFileNameWithoutExtension), allSignatures.Keys.Order());
         Assert.All(allSignatures.Values, value => Assert.IsType<NSDictionary>(value));
+        // Alice's entry in the accounts map lists her one signature left, its id with its dict.
+        var accountsMap = (NSDictionary)PropertyListParser.Parse(Path.Combine(directory, "AccountsMap.plist"));
+        var aliceSignatures = (NSDictionary)((NSDictionary)((NSDictionary)((NSDictionary)accountsMap["accountsMap"])["Accounts"])["alice"])[alice];
+        Assert.Equal(second.Where(file => file.EndsWith(".mimef") && MimeMessage.Load(file).Headers["X-Melmeto-Address"] == "alice@example.com")
+            .Select(Path.GetFileNameWithoutExtension), aliceSignatures.Keys);
+        Assert.IsType<NSDictionary>(Assert.Single(aliceSignatures.Values));
     }
 
     [Fact]

@@ -22,18 +22,18 @@ namespace Melmeto.Csua.Mac.MacMail
 
         public void AddSignature(PList accountsMap, MacMailAccount account, Guid signatureId)
         {
-            // Picks dicts under accountsMap that have no key children and whose Id is absent or
+            // Picks dicts under accountsMap that have key children and whose Id is absent or
             // equals the account id, then appends a key and name dict for the signature under the
             // entry for that account.
             _plistEditor.Edit(accountsMap, file =>
             {
                 var id = account.Id;
 
-                file.XPathSelectElements("//key[string='accountsMap']/following-sibling::dict[1]/dict")
-                    .SelectMany(_ => _.XPathSelectElements("key[string]/following-sibling::dict[1]"))
-                    .Where(_ => _.XPathSelectElements("key").Count() == 0)
+                file.XPathSelectElements("//key[string()='accountsMap']/following-sibling::dict[1]/dict")
+                    .SelectMany(_ => _.XPathSelectElements("key[string()]/following-sibling::dict[1]"))
+                    .Where(_ => _.XPathSelectElements("key").Count() != 0)
                     .Where(_ => _.Id() is null || _.Id() == id)
-                    .SelectMany(_ => _.XPathSelectElements($"key[string={id}]/following-sibling::dict[1]"))
+                    .SelectMany(_ => _.XPathSelectElements($"key[string()='{id}']/following-sibling::dict[1]"))
                     .ForEach(_ =>
                         _.Add
                         (
@@ -48,7 +48,7 @@ namespace Melmeto.Csua.Mac.MacMail
 
         /// <summary>
         /// Removes every key element equal to the signature id, or whose text contains that id
-        /// inside a key[string="…")] fragment.
+        /// inside a key[string="…")] fragment, with the value after it.
         /// </summary>
         public void RemoveSignature(PList accountsMap, Guid signatureId)
         {
@@ -65,6 +65,7 @@ namespace Melmeto.Csua.Mac.MacMail
                 // Descendants enumeration breaks it.
                 foreach (var item in keyString.ToList())
                 {
+                    item.ElementsAfterSelf().FirstOrDefault()?.Remove();
                     item.Remove();
                 }
             });
