@@ -73,6 +73,8 @@ public class UpdatePassTests
         using var service = new SignatureUpdateService(new FailingUpdater(), NullLogger<SignatureUpdateService>.Instance, new NoBackup(), time,
             new EventSender(receiver.Port));
 
+        // A receive that timed out leaves the event to the next call.
+        await Assert.ThrowsAsync<TimeoutException>(() => receiver.Receive(TimeSpan.FromMilliseconds(50)));
         await service.StartAsync(CancellationToken.None);
         var updateEvent = await receiver.Receive(TimeSpan.FromSeconds(10));
         await time.Waited.Task.WaitAsync(TimeSpan.FromSeconds(10));

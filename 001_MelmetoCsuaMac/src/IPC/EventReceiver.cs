@@ -16,6 +16,7 @@ namespace Melmeto.Csua.Mac.IPC
   public sealed class EventReceiver : IDisposable
   {
     private readonly UdpClient _client;
+    private Task<UdpReceiveResult> _pendingReceive;
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public EventReceiver()
@@ -36,14 +37,16 @@ namespace Melmeto.Csua.Mac.IPC
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public async Task<SignatureUpdateEvent> Receive(TimeSpan receiveTimeout)
     {
-      Task<UdpReceiveResult> receiveTask = _client.ReceiveAsync();
+      Task<UdpReceiveResult> receiveTask = _pendingReceive ?? _client.ReceiveAsync();
+      _pendingReceive = null;
 
-      // The receive races a delay. The result is awaited only when the datagram arrived first; the
-      // pending receive is not cancelled.
+      // The receive races a delay. The result is awaited only when the datagram arrived first; a
+      // receive that lost is kept for the next call, so the datagram it takes is not lost.
       Task completedTask = await Task.WhenAny(receiveTask, Task.Delay(receiveTimeout)).ConfigureAwait(continueOnCapturedContext: false);
 
       if (completedTask != receiveTask)
       {
+        _pendingReceive = receiveTask;
         throw new TimeoutException($"No event received within {receiveTimeout}");
       }
 
