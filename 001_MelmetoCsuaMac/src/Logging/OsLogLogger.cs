@@ -67,8 +67,14 @@ namespace Melmeto.Csua.Mac.Logging
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
     {
+      // Levels the filter rejects, and None, are not written.
+      if (!IsEnabled(logLevel))
+      {
+        return;
+      }
+
       // Trace and Debug map to Debug, Warning and Error both map to Error, Critical maps to Fault,
-      // and anything else, such as None, maps to Info.
+      // and anything else maps to Info.
       switch (logLevel)
       {
         case LogLevel.Trace:
