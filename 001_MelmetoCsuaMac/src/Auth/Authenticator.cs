@@ -40,7 +40,7 @@ namespace Melmeto.Csua.Mac.Auth
             try
             {
                 var accounts = await _app.GetAccountsAsync().ConfigureAwait(false);
-                var account = accounts.FirstOrDefault(entry => entry.Username == address.Address);
+                var account = accounts.FirstOrDefault(entry => string.Equals(entry.Username, address.Address, StringComparison.OrdinalIgnoreCase));
 
                 if (account is not null)
                 {
@@ -78,10 +78,9 @@ namespace Melmeto.Csua.Mac.Auth
             CancellationToken cancel)
         {
             var accounts = await _app.GetAccountsAsync().ConfigureAwait(false);
-            // A cached account is matched by exact, case-sensitive username equality with the
-            // address. When one matches it is passed as a hint; otherwise the prompt starts with
-            // no account.
-            var account = accounts.FirstOrDefault(entry => entry.Username == address.Address);
+            // A cached account is matched by username equality with the address, ignoring case.
+            // When one matches it is passed as a hint; otherwise the prompt starts with no account.
+            var account = accounts.FirstOrDefault(entry => string.Equals(entry.Username, address.Address, StringComparison.OrdinalIgnoreCase));
             
             // Both branches always go through the interactive flow; the authority is applied on
             // each call, not fixed on the application.
