@@ -3,7 +3,7 @@ namespace Melmeto.Csua.Mac.Configuration
     using System;
 
     /// <summary>
-    /// A null CacheExpiryDuration leaves expiry unset.
+    /// A null CacheExpiryDuration keeps the locator's default of 365 days.
     /// </summary>
     internal sealed class GeoLocateOptions
     {
