@@ -4,5 +4,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Melmeto.Csua.Mac.sln -c Debug --nologo -v q
-bash stubs/native/build.sh 002_MelmetoCsuaMacUI/bin/Debug/net10.0 tests/Melmeto.Csua.Mac.Tests/bin/Debug/net10.0
+bash stubs/native/build.sh Melmeto.Csua.Mac.UI/bin/Debug/net10.0 tests/Melmeto.Csua.Mac.Tests/bin/Debug/net10.0
 dotnet test Melmeto.Csua.Mac.sln -c Debug --no-build --nologo

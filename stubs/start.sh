@@ -22,4 +22,4 @@ for port in 8443 5080; do
 done
 export PATH="$root/stubs/SignIn:$PATH" SSL_CERT_DIR="$certs:${SSL_CERT_DIR:-/etc/ssl/certs}" DISPLAY=${DISPLAY:-:0}
 unset SUDO_USER
-dotnet "$root/002_MelmetoCsuaMacUI/bin/Debug/net10.0/Melmeto.Csua.Mac.UI.dll" "$@" || true
+dotnet "$root/Melmeto.Csua.Mac.UI/bin/Debug/net10.0/Melmeto.Csua.Mac.UI.dll" "$@" || true

@@ -51,7 +51,7 @@ internal static class TestSupport
     public static ServiceProvider CreateServices(Action<IServiceCollection> configure = null)
     {
         var configuration = new ConfigurationBuilder()
-            .AddJsonFile(Path.Combine(RepositoryRoot, "002_MelmetoCsuaMacUI", "appsettings.json"))
+            .AddJsonFile(Path.Combine(RepositoryRoot, "Melmeto.Csua.Mac.UI", "appsettings.json"))
             .Build();
         var services = new ServiceCollection()
             .AddLogging()
