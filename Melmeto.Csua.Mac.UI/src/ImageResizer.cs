@@ -2,7 +2,6 @@ using AppKit;
 using CoreGraphics;
 using Foundation;
 using System;
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.UI;
 
@@ -11,7 +10,6 @@ namespace Melmeto.Csua.Mac.UI;
 /// </summary>
 internal sealed class ImageResizer : IImageResizer
 {
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public ImageResizer()
     {
     }
@@ -20,7 +18,6 @@ internal sealed class ImageResizer : IImageResizer
     /// Scales the image to the width and/or height, keeping its aspect ratio where only one is
     /// given, as PNG. False when neither is given, the size is already right, or the bytes hold no image.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public bool TryResizeImage(byte[] source, int? width, int? height, out byte[] resized)
     {
         resized = null;

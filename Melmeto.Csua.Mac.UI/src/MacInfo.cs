@@ -1,6 +1,5 @@
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Foundation;
 
 namespace Melmeto.Csua.Mac.UI;
@@ -17,7 +16,6 @@ internal sealed class MacInfo : IMacInfo
     private readonly string _macMailVersion;
     private readonly string _macOsVersion;
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public MacInfo()
     {
         _version = typeof(MacInfo).Assembly.GetName().Version?.ToString(3) ?? string.Empty;
@@ -27,15 +25,15 @@ internal sealed class MacInfo : IMacInfo
         _macMailVersion = GetBundleVersion("/System/Applications/Mail.app");
     }
 
-    public string CsuaVersion { [MethodImpl(MethodImplOptions.NoInlining)] get => _version; }
+    public string CsuaVersion { get => _version; }
 
-    public string AppSettingsPath { [MethodImpl(MethodImplOptions.NoInlining)] get => _appSettingsPath; }
+    public string AppSettingsPath { get => _appSettingsPath; }
 
-    public string OutlookVersion { [MethodImpl(MethodImplOptions.NoInlining)] get => _outlookVersion; }
+    public string OutlookVersion { get => _outlookVersion; }
 
-    public string MacMailVersion { [MethodImpl(MethodImplOptions.NoInlining)] get => _macMailVersion; }
+    public string MacMailVersion { get => _macMailVersion; }
 
-    public string MacOsVersion { [MethodImpl(MethodImplOptions.NoInlining)] get => _macOsVersion; }
+    public string MacOsVersion { get => _macOsVersion; }
 
     /// <summary>
     /// The version in the app bundle's Info.plist; empty when the app is not installed.

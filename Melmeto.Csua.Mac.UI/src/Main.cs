@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using AppKit;
 using Melmeto.Csua.Mac.Logging;
 using Melmeto.Csua.Mac.MacMail;
@@ -13,7 +12,6 @@ namespace Melmeto.Csua.Mac.UI;
 
 internal static class MainClass
 {
-    [MethodImpl(MethodImplOptions.NoInlining)]
     static void Main(string[] args)
     {
         // Init must run before Main so AppKit is ready before the run loop starts. Main does not
@@ -30,7 +28,6 @@ public class AppDelegate : NSApplicationDelegate
     private readonly CsuaHost _host;
     private readonly OsLog _log = new(nameof(AppDelegate));
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public AppDelegate()
     {
         var macInfo = new MacInfo();
@@ -41,7 +38,6 @@ public class AppDelegate : NSApplicationDelegate
             services => ConfigureServices(services, macInfo));
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void ConfigureServices(IServiceCollection services, IMacInfo macInfo)
     {
         services
@@ -54,7 +50,6 @@ public class AppDelegate : NSApplicationDelegate
             ;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public override void DidFinishLaunching(NSNotification notification)
     {
         _log.Log(OsLogLevel.Fault, LogPrefix + "AppDelegate.DidFinishLaunching");
@@ -62,7 +57,6 @@ public class AppDelegate : NSApplicationDelegate
         _host.Start();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public override void WillTerminate(NSNotification notification)
     {
         _log.Log(OsLogLevel.Fault, LogPrefix + "AppDelegate.WillTerminate");

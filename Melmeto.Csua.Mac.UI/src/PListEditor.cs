@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -16,7 +15,6 @@ internal sealed partial class PListEditor : IPListEditor
     /// </summary>
     private static readonly Encoding Utf8NoBom = new UTF8Encoding(false);
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Write(string path, PList plist)
     {
         // The save format comes from the plist's own format.
@@ -26,7 +24,6 @@ internal sealed partial class PListEditor : IPListEditor
     /// <summary>
     /// A binary, XML or ASCII property list, as an XML document that remembers its format.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public PList Parse(byte[] bytes)
     {
         var format = NSPropertyListFormat.Xml;
@@ -40,16 +37,13 @@ internal sealed partial class PListEditor : IPListEditor
         return new PList(XDocument.Load(reader), (PListFormat)format, this);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public PList Read(string path) => Parse(File.ReadAllBytes(path));
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Edit(PList plist, Action<XDocument> edit) => edit(plist.Document);
 
     /// <summary>
     /// XML is written as the document stands; other formats are converted from it.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Write(string path, XDocument document, PListFormat format)
     {
         using var stream = new MemoryStream();

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac
 {
@@ -7,7 +6,6 @@ namespace Melmeto.Csua.Mac
     /// </summary>
     public interface IImageResizer
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         bool TryResizeImage(byte[] source, int? width, int? height, out byte[] resized);
     }
 }

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac
 {
@@ -10,17 +9,17 @@ namespace Melmeto.Csua.Mac
         /// <summary>
         /// Location of the agent's settings file.
         /// </summary>
-        string AppSettingsPath { [MethodImpl(MethodImplOptions.NoInlining)]get; }
+        string AppSettingsPath { get; }
 
         /// <summary>
         /// Version strings for this agent, Apple Mail, macOS and Outlook.
         /// </summary>
-        string CsuaVersion { [MethodImpl(MethodImplOptions.NoInlining)]get; }
+        string CsuaVersion { get; }
 
-        string MacMailVersion { [MethodImpl(MethodImplOptions.NoInlining)]get; }
+        string MacMailVersion { get; }
 
-        string MacOsVersion { [MethodImpl(MethodImplOptions.NoInlining)]get; }
+        string MacOsVersion { get; }
         
-        string OutlookVersion { [MethodImpl(MethodImplOptions.NoInlining)]get; }
+        string OutlookVersion { get; }
     }
 }

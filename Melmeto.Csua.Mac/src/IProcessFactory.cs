@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac
 {
@@ -8,7 +7,6 @@ namespace Melmeto.Csua.Mac
     /// </summary>
     internal interface IProcessFactory
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Process CreateProcess(ProcessStartInfo startInfo);
     }
 }

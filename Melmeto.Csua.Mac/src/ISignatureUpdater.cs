@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -13,7 +12,6 @@ namespace Melmeto.Csua.Mac
         /// <summary>
         /// The returned TimeSpan comes from the pass itself and is not derived here.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task<TimeSpan> UpdateSignaturesAsync(CancellationToken cancel);
     }
 }

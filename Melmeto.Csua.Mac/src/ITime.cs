@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac
 {
@@ -13,14 +12,13 @@ namespace Melmeto.Csua.Mac
         /// <summary>
         /// Local time, carrying the machine's UTC offset.
         /// </summary>
-        DateTimeOffset Now { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        DateTimeOffset Now { get; }
 
-        DateTimeOffset UtcNow { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        DateTimeOffset UtcNow { get; }
 
         /// <summary>
         /// Waits for the given span unless the token is cancelled first.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task Delay(TimeSpan delay, CancellationToken cancellationToken);
     }
 }

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Melmeto.Csua.Mac.Auth;
 
@@ -27,7 +26,6 @@ namespace Melmeto.Csua.Mac
         /// object the agent owns.
         /// </summary>
         [DllImport(LibFoundation, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern void CFRelease(nint cf);
 
         /// <summary>
@@ -35,7 +33,6 @@ namespace Melmeto.Csua.Mac
         /// encoding is chosen by the caller.
         /// </summary>
         [DllImport(LibMelmeto, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern SecStatusCode DeleteGenericPassword(byte[] service,
             int serviceLength,
             byte[] account,
@@ -45,7 +42,6 @@ namespace Melmeto.Csua.Mac
         /// Copies the bytes of a CFData into dest; dest must hold at least destLength bytes.
         /// </summary>
         [DllImport(LibMelmeto, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern void GetCFDataBytes(nint source, byte[] dest, int destLength);
 
         /// <summary>
@@ -53,7 +49,6 @@ namespace Melmeto.Csua.Mac
         /// GetCFDataBytes, then release it with CFRelease.
         /// </summary>
         [DllImport(LibMelmeto, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern SecStatusCode GetGenericPassword(byte[] service, int serviceLength, byte[] account,
             int accountLength, out nint cfData, out int dataLength);
 
@@ -61,32 +56,27 @@ namespace Melmeto.Csua.Mac
         /// The returned handle is passed to OsLogTypeEnabled and OsLogWithType.
         /// </summary>
         [DllImport(LibSystem, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern nint os_log_create(string subsystem, string category);
         
         /// <summary>
         /// The type byte takes the OsLogLevel values.
         /// </summary>
         [DllImport(LibMelmeto, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern bool OsLogTypeEnabled(nint oslog, byte type);
 
         [DllImport(LibMelmeto, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern void OsLogWithType(nint log, byte type, nint message);
       
         /// <summary>
         /// Returns a CFString the caller must release with CFRelease; pass zero as reserved.
         /// </summary>
         [DllImport(LibSecurity, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern nint SecCopyErrorMessageString(SecStatusCode status, nint reserved);
 
         /// <summary>
         /// isPublic is passed straight through to the native keychain store.
         /// </summary>
         [DllImport(LibMelmeto, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern SecStatusCode SetGenericPassword(byte[] service,
             int serviceLength,
             byte[] account,
@@ -100,14 +90,12 @@ namespace Melmeto.Csua.Mac
         /// UTF-16 units.
         /// </summary>
         [DllImport(LibCoreFoundation, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern void CFStringGetCharacters(nint str, CFRange range, byte[] buffer);
 
         /// <summary>
         /// The length is counted in UTF-16 units, not bytes.
         /// </summary>
         [DllImport(LibCoreFoundation, CallingConvention = CallingConvention.Cdecl)]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static extern int CFStringGetLength(nint str);
     }
 }

@@ -1,5 +1,4 @@
 using System.Net.Mail;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Identity.Client;
@@ -14,7 +13,6 @@ namespace Melmeto.Csua.Mac.Auth
         /// <summary>
         /// Cancellation is passed through to the sign-in.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task<AuthenticationResult> LoginAsync(MailAddress address, CancellationToken cancel);
     }
 }

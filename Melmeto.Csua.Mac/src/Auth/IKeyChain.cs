@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Auth
 {
@@ -7,17 +6,14 @@ namespace Melmeto.Csua.Mac.Auth
     /// </summary>
     public interface IKeyChain
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void ClearTokenCache(string account);
         /// <summary>
         /// The token cache bytes stored for the account.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         byte[] LoadTokenCache(string account);
         /// <summary>
         /// Stores the bytes as the account's token cache.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void SaveTokenCache(string account, byte[] value);
     }
 }

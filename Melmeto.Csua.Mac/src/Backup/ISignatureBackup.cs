@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Backup
 {
@@ -7,7 +6,6 @@ namespace Melmeto.Csua.Mac.Backup
     /// </summary>
     internal interface ISignatureBackup
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void BackupSignatures();
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -112,7 +111,6 @@ namespace Melmeto.Csua.Mac.Download
         /// has its body buffered. If the length header is absent the comparison is false, so the
         /// body is left unbuffered.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         async Task<HttpResponseMessage?> OnExecuteAsync(HttpRequestMessage request)
         {
             var response = await TryOnExecuteAsync(request);

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Download
 {
@@ -7,7 +6,6 @@ namespace Melmeto.Csua.Mac.Download
     /// </summary>
     interface IMachineInfoProvider
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         MachineInfo GetMachineInfo();
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -13,7 +12,6 @@ namespace Melmeto.Csua.Mac.Download
         /// <summary>
         /// The collection may hold addresses from several mail clients.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task DownloadSignaturesAsync(IReadOnlyCollection<MailClientAddress> addresses, CancellationToken cancel);
     }
 }

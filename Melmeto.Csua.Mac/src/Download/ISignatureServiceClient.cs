@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -12,7 +11,6 @@ namespace Melmeto.Csua.Mac.Download
         /// <summary>
         /// The access token comes from the sign-in result.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task<SignatureResponse> GetSignaturesAsync(SignatureRequest request, 
             string accessToken, CancellationToken cancel);
     }

@@ -8,7 +8,6 @@ namespace Melmeto.Csua.Mac.Download
   /// </summary>
   internal sealed class MachineInfo
   {
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public MachineInfo(IMacInfo macInfo, IReadOnlyCollection<string> macAddresses)
     {
       OperatingSystemVersion = macInfo.MacOsVersion.ToString();
@@ -20,25 +19,21 @@ namespace Melmeto.Csua.Mac.Download
 
     public IReadOnlyCollection<string> MacAddresses
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string MacMailVersion
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string OperatingSystemVersion
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string OutlookVersion
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
   }

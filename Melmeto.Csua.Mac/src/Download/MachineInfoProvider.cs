@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Net.NetworkInformation;
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Download
 {
@@ -11,7 +10,6 @@ namespace Melmeto.Csua.Mac.Download
   {
     private readonly IMacInfo _macInfo;
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public MachineInfoProvider(IMacInfo macInfo)
     {
       _macInfo = macInfo;

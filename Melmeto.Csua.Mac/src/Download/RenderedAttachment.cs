@@ -6,7 +6,6 @@ namespace Melmeto.Csua.Mac.Download
   /// </summary>
   internal sealed class RenderedAttachment
   {
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public RenderedAttachment(byte[] content, string contentType, string contentId, string name, bool inline)
     {
       Content = content;
@@ -18,31 +17,26 @@ namespace Melmeto.Csua.Mac.Download
 
     public byte[] Content
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string ContentId
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string ContentType
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public bool Inline
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string Name
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
   }

@@ -6,7 +6,6 @@ namespace Melmeto.Csua.Mac.Download
   /// </summary>
   internal sealed class RenderedBody
   {
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public RenderedBody(string content, string contentType, BodyPosition position)
     {
       Content = content;
@@ -16,19 +15,16 @@ namespace Melmeto.Csua.Mac.Download
 
     public string Content
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string ContentType
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public BodyPosition Position
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
   }

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -9,7 +8,6 @@ namespace Melmeto.Csua.Mac.GeoLocate
     /// </summary>
     interface ISignatureServiceLocator
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task<Location> GetSignatureServiceLocationAsync(string domain, 
             CancellationToken cancel);
     }

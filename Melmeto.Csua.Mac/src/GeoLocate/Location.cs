@@ -5,7 +5,6 @@ namespace Melmeto.Csua.Mac.GeoLocate
   /// </summary>
   internal sealed class Location
   {
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public Location(string domain, string endpoint)
     {
       Domain = domain;
@@ -14,13 +13,11 @@ namespace Melmeto.Csua.Mac.GeoLocate
 
     public string Domain
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string Endpoint
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
   }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Runtime.CompilerServices;
 
 using Melmeto.Csua.Mac.Http;
 using Microsoft.Extensions.Caching.Memory;
@@ -25,7 +24,6 @@ namespace Melmeto.Csua.Mac.GeoLocate
     private readonly IMemoryCache _cache;
     private readonly IHttpClientFactory _httpClientFactory;
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public SignatureServiceLocator(IHttpClientFactory httpClientFactory, IMemoryCache cache, Configuration.GeoLocateOptions geoLocateOptions)
     {
       _httpClientFactory = httpClientFactory;

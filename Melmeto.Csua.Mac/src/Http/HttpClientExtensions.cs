@@ -5,7 +5,6 @@ using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Mime;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -36,11 +35,9 @@ namespace Melmeto.Csua.Mac.Http
     /// </summary>
     private static JsonSerializer Serializer
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get;
     } = new JsonSerializer();
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static async Task<T> DeserializeObjectFromResponseAsync<T>(HttpResponseMessage response, CancellationToken cancel)
     {
       using (Stream responseStream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
@@ -57,7 +54,6 @@ namespace Melmeto.Csua.Mac.Http
       }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static async Task<T> HttpExtensionsInternalAsync<T>(Uri uri, HttpClient client, CancellationToken cancel)
     {
       using (HttpRequestMessage request = new HttpRequestMessage(method: HttpMethod.Get, requestUri: uri))
@@ -66,7 +62,6 @@ namespace Melmeto.Csua.Mac.Http
       }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static async Task<T> HttpExtensionsInternalAsync<T>(Uri uri, object content, HttpClient client, CancellationToken cancel)
     {
       using (HttpRequestMessage request = new HttpRequestMessage(method: HttpMethod.Post, requestUri: uri))
@@ -79,7 +74,6 @@ namespace Melmeto.Csua.Mac.Http
       }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static async Task<T> SendRequestInternalAsync<T>(HttpClient client, HttpRequestMessage request, CancellationToken cancel)
     {
       // ResponseContentRead buffers the whole body before SendAsync completes, so the client
@@ -101,7 +95,6 @@ namespace Melmeto.Csua.Mac.Http
       }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static async Task<IReadOnlyCollection<string>> GetErrorsFromResponseAsync(HttpResponseMessage response, CancellationToken cancel)
     {
       // MediaType leaves out parameters, so "application/json; charset=utf-8" matches here, but
@@ -121,7 +114,6 @@ namespace Melmeto.Csua.Mac.Http
 
     private sealed class ErrorResponse
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       public ErrorResponse(IReadOnlyCollection<string> errors)
       {
         Errors = errors ?? Array.Empty<string>();
@@ -129,7 +121,6 @@ namespace Melmeto.Csua.Mac.Http
 
       public IReadOnlyCollection<string> Errors
       {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         get;
       }
     }

@@ -25,25 +25,21 @@ namespace Melmeto.Csua.Mac.Http
 
     public Context Context
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public IReadOnlyCollection<string> Errors
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public string Reason
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
 
     public HttpStatusCode StatusCode
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get;
     }
   }

@@ -18,7 +18,6 @@ namespace Melmeto.Csua.Mac.IPC
     private readonly UdpClient _client;
     private Task<UdpReceiveResult> _pendingReceive;
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public EventReceiver()
     {
       // Bind to an OS allocated port
@@ -30,11 +29,9 @@ namespace Melmeto.Csua.Mac.IPC
     /// </summary>
     public int Port
     {
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       get => ((IPEndPoint)_client.Client.LocalEndPoint).Port;
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public async Task<SignatureUpdateEvent> Receive(TimeSpan receiveTimeout)
     {
       Task<UdpReceiveResult> receiveTask = _pendingReceive ?? _client.ReceiveAsync();
@@ -56,7 +53,6 @@ namespace Melmeto.Csua.Mac.IPC
       return JsonConvert.DeserializeObject<SignatureUpdateEvent>(Encoding.UTF8.GetString(result.Buffer));
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Dispose()
     {
       _client.Dispose();

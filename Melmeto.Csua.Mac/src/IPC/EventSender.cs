@@ -14,7 +14,6 @@ namespace Melmeto.Csua.Mac.IPC
     private readonly UdpClient _client;
     private readonly int _port;
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public EventSender(int port)
     {
       _port = port;
@@ -31,7 +30,6 @@ namespace Melmeto.Csua.Mac.IPC
       _client.Send(payload, payload.Length, new IPEndPoint(IPAddress.Loopback, _port));
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Dispose()
     {
       _client.Dispose();

@@ -12,7 +12,6 @@ namespace Melmeto.Csua.Mac.IPC
     public string Error
     {
       get => _error;
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       set
       {
         _error = value;
@@ -22,7 +21,6 @@ namespace Melmeto.Csua.Mac.IPC
     public bool Success
     {
       get => _success;
-      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       set
       {
         _success = value;

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Logging
 {
@@ -10,10 +9,8 @@ namespace Melmeto.Csua.Mac.Logging
         /// <summary>
         /// Check this first, so messages are not built for levels that are off.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         bool IsEnabled(OsLogLevel osLogLevel);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void Log(OsLogLevel osLogLevel, string message);
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Logging
 {
@@ -14,21 +13,17 @@ namespace Melmeto.Csua.Mac.Logging
     /// </summary>
     public static NullScope Instance
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private NullScope()
     {
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Dispose()
     {
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     static NullScope()
     {
       Instance = new NullScope();

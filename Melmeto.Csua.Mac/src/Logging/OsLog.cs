@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 using static Melmeto.Csua.Mac.Native;
@@ -12,7 +11,6 @@ namespace Melmeto.Csua.Mac.Logging
   {
     private readonly IntPtr _osLog;
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public OsLog(string categoryName)
     {
       // The subsystem string is fixed, so the category name is the only thing that tells these
@@ -20,10 +18,8 @@ namespace Melmeto.Csua.Mac.Logging
       _osLog = os_log_create("com.melmeto.csua.mac", categoryName);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsEnabled(OsLogLevel osLogLevel) => OsLogTypeEnabled(_osLog, (byte)osLogLevel);
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Log(OsLogLevel osLogLevel, string message)
     {
       _ = OsLogTypeEnabled(_osLog, (byte)osLogLevel);

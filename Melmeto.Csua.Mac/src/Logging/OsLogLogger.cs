@@ -13,7 +13,6 @@ namespace Melmeto.Csua.Mac.Logging
     private readonly IOsLog _osLog;
     private readonly IExternalScopeProvider _scopeProvider;
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public OsLogLogger(string categoryName, Func<string, LogLevel, bool> filter, IExternalScopeProvider scopeProvider, IOsLog osLog)
     {
       _categoryName = categoryName;
@@ -27,7 +26,6 @@ namespace Melmeto.Csua.Mac.Logging
 
     public IDisposable BeginScope<TState>(TState state) => _scopeProvider?.Push(state) ?? NullScope.Instance;
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void WriteMessage(LogLevel logLevel, OsLogLevel osLogLevel, EventId eventId, string message, Exception exception)
     {
       // Output order is the message, then one indented line per scope, then the exception.
@@ -64,7 +62,6 @@ namespace Melmeto.Csua.Mac.Logging
       _osLog.Log(osLogLevel, stringBuilder.ToString());
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
     {
       // Levels the filter rejects, and None, are not written.

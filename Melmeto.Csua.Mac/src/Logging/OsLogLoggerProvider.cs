@@ -15,7 +15,6 @@ namespace Melmeto.Csua.Mac.Logging
     private readonly Func<string, LogLevel, bool> _filter;
     private IExternalScopeProvider _scopeProvider;
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public OsLogLoggerProvider(Func<string, LogLevel, bool> filter = null)
     {
       // The default filter looks only at the level against Logger.MinimumLogLevel and ignores the
@@ -38,7 +37,6 @@ namespace Melmeto.Csua.Mac.Logging
       return new OsLogLogger(categoryName, _filter, _scopeProvider ?? NullExternalScopeProvider.Instance, osLog);
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Dispose()
     {
       _scopeProvider = null;
@@ -50,7 +48,6 @@ namespace Melmeto.Csua.Mac.Logging
       }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void SetScopeProvider(IExternalScopeProvider scopeProvider)
     {
       _scopeProvider = scopeProvider;

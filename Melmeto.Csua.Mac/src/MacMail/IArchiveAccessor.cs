@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.MacMail
 {
@@ -10,7 +9,6 @@ namespace Melmeto.Csua.Mac.MacMail
         /// <summary>
         /// Turns a ZVALUE blob into a string.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         string UnarchiveFromZValue(byte[] zValue);
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Melmeto.Csua.Mac.PropertyList;
 
 namespace Melmeto.Csua.Mac.MacMail
@@ -9,7 +8,6 @@ namespace Melmeto.Csua.Mac.MacMail
     /// </summary>
     internal interface IMacMailAccountLoader
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         IReadOnlyCollection<MacMailAccount> GetAccounts();
     }
 }

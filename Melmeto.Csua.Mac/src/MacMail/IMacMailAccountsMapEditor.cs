@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using Melmeto.Csua.Mac.PropertyList;
 
 namespace Melmeto.Csua.Mac.MacMail
@@ -12,19 +11,15 @@ namespace Melmeto.Csua.Mac.MacMail
         /// <summary>
         /// Changes are made in memory; call Save to persist them.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddSignature(PList accountsMap, MacMailAccount account, Guid signatureId);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         PList Load(string path);
 
         /// <summary>
         /// Removes the signature id from the map.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void RemoveSignature(PList accountsMap, Guid signatureId);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void Save(PList accountsMap, string path);
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -10,7 +9,6 @@ namespace Melmeto.Csua.Mac.MacMail
     /// </summary>
     internal interface IMacMailSettingsWriter
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task WriteSettingsAsync(IReadOnlyCollection<MacMailAccount> accounts, CancellationToken cancel);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Net.Mail;
-using System.Runtime.CompilerServices;
 using Melmeto.Csua.Mac.PropertyList;
 
 namespace Melmeto.Csua.Mac.MacMail
@@ -10,17 +9,14 @@ namespace Melmeto.Csua.Mac.MacMail
     /// </summary>
     interface IMacMailSignatureMimeEditor
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddSignature(string signaturesDirectory, MacMailSignature signature);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void RemoveSignature(string signaturePath);
 
         /// <summary>
         /// Finds an existing signature for a template and address. The bool result reports whether
         /// one was found.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         bool TryGetSignature(string signaturesDirectory, Guid templateId, MailAddress address, 
             PList allSignatures, out MacMailSignature existingSignature);
     }

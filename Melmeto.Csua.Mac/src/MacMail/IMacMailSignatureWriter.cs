@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -10,7 +9,6 @@ namespace Melmeto.Csua.Mac.MacMail
     /// </summary>
     internal interface IMacMailSignatureWriter
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task WriteSignaturesAsync(IReadOnlyCollection<MacMailAccount> accounts, CancellationToken cancel);
     }
 }

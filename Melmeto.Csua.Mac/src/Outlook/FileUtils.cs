@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Outlook
 {
@@ -76,7 +75,6 @@ namespace Melmeto.Csua.Mac.Outlook
 			return stream.ToArray();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void WriteProperties(Stream stream, IReadOnlyDictionary<Tag, byte[]> properties)
 		{
 			// Orders by tag, then stably by the tag's low byte, so records group by low byte and

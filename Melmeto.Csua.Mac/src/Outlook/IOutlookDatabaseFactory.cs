@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Outlook
 {
@@ -7,7 +6,6 @@ namespace Melmeto.Csua.Mac.Outlook
     /// </summary>
     internal interface IOutlookDatabaseFactory
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         IOutlookDatabase CreateDatabase(string path);
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Melmeto.Csua.Mac.PropertyList;
 
 namespace Melmeto.Csua.Mac.Outlook
@@ -9,7 +8,6 @@ namespace Melmeto.Csua.Mac.Outlook
     /// </summary>
     internal interface IOutlookHxAccountLoader
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         IReadOnlyCollection<OutlookHxAccount> GetAccounts();
     }
 }

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Outlook
 {
@@ -7,16 +6,13 @@ namespace Melmeto.Csua.Mac.Outlook
     /// </summary>
     interface IOutlookPaths
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         string GetOutlookPreferencesPath();
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         string GetOutlookProfilesPath();
 
         /// <summary>
         /// Each profile's folder; none when Outlook has no profiles folder.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         System.Collections.Generic.IReadOnlyCollection<string> GetProfilePaths();
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -10,7 +9,6 @@ namespace Melmeto.Csua.Mac.Outlook
     /// </summary>
     internal interface IOutlookProfileLoader
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task<IReadOnlyCollection<OutlookProfile>> LoadOutlookProfilesAsync(CancellationToken cancel);
     }
 }

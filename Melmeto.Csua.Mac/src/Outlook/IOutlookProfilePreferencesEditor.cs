@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Outlook
 {
@@ -7,10 +6,8 @@ namespace Melmeto.Csua.Mac.Outlook
     /// </summary>
     public interface IOutlookProfilePreferencesEditor
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         OutlookProfilePreferences LoadPreferences(string path);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void SavePreferences(string path, OutlookProfilePreferences preferences);
     }
 }

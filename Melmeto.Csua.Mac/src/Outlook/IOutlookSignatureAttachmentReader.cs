@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -9,7 +8,6 @@ namespace Melmeto.Csua.Mac.Outlook
     /// </summary>
     internal interface IOutlookSignatureAttachmentReader
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task<OutlookAttachment> ReadAttachmentAsync(OutlookProfile profile, string relativePath,
             CancellationToken cancel);
     }

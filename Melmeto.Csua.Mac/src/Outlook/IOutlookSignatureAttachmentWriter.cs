@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -13,10 +12,8 @@ namespace Melmeto.Csua.Mac.Outlook
         /// <summary>
         /// Expects absolute paths.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void DeleteSignatureAttachments(IReadOnlyCollection<string> attachmentAbsolutePaths);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task WriteAttachmentAsync(OutlookAttachment attachment, CancellationToken cancel);
     }
 }

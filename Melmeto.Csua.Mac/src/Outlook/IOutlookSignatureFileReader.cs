@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Mail;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -15,14 +14,12 @@ namespace Melmeto.Csua.Mac.Outlook
         /// <summary>
         /// Returns null if no signature matches the address and template.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task<OutlookSignature?> FindSignatureAsync(OutlookProfile profile, MailAddress address,
             Guid templateId, CancellationToken cancel);
 
         /// <summary>
         /// With melmetoOnly set, lists only this agent's signatures.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         IReadOnlyCollection<string> ListSignaturePaths(OutlookProfile profile, bool melmetoOnly);
     }
 }

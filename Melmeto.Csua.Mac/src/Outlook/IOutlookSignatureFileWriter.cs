@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -9,10 +8,8 @@ namespace Melmeto.Csua.Mac.Outlook
     /// </summary>
     internal interface IOutlookSignatureFileWriter
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task DeleteSignatureAsync(string path, CancellationToken cancel);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         Task WriteSignatureAsync(OutlookSignature signature, CancellationToken cancel);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Melmeto.Csua.Mac.Download;
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Outlook
 {
@@ -21,7 +20,6 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// <summary>
 		/// Takes the content, type, id and name directly rather than from a rendered attachment.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public OutlookAttachment(OutlookProfile profile, Guid blockId, byte[] content,
 			string contentType, string contentId, string name)
 		{
@@ -43,7 +41,6 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// <summary>
 		/// Builds the attachment from a downloaded and rendered signature attachment.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public OutlookAttachment(OutlookProfile profile, Guid blockId, RenderedAttachment attachment)
 			: this(profile, blockId, attachment.Content, attachment.ContentType, attachment.ContentId, attachment.Name)
 		{
@@ -55,24 +52,23 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// </summary>
 		public string AbsolutePath
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get => System.IO.Path.Combine(_profile.DataPath, _relativePath);
 		}
 
 		public Guid BlockId
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get => _blockId;
+			get => _blockId;
 		}
 
 		public byte[] Content
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get => _content;
+			get => _content;
 		}
 
 		public string ContentId
 		{
 			get => _contentId;
-			[MethodImpl(MethodImplOptions.NoInlining)]set => _contentId = value;
+			set => _contentId = value;
 		}
 
 		/// <summary>
@@ -81,23 +77,23 @@ namespace Melmeto.Csua.Mac.Outlook
 		public int? ContentSize
 		{
 			get => _contentSize;
-			[MethodImpl(MethodImplOptions.NoInlining)]set => _contentSize = value;
+			set => _contentSize = value;
 		}
 
 		public string ContentType
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get => _contentType;
+			get => _contentType;
 		}
 
 		public string Name
 		{
 			get => _name;
-			[MethodImpl(MethodImplOptions.NoInlining)]set => _name = value;
+			set => _name = value;
 		}
 
 		public OutlookProfile Profile
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get => _profile;
+			get => _profile;
 		}
 
 		/// <summary>
@@ -105,7 +101,7 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// </summary>
 		public string RelativePath
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]get => _relativePath;
+			get => _relativePath;
 		}
 	}
 }

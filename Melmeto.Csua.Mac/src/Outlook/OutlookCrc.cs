@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Outlook
 {
@@ -12,7 +11,6 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// </summary>
 		private static readonly uint[] Table;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static OutlookCrc()
 		{
 			Table = new uint[256];
@@ -33,7 +31,6 @@ namespace Melmeto.Csua.Mac.Outlook
 		/// <summary>
 		/// The CRC-32 of the value, as four little-endian bytes.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] Calculate(byte[] value)
 		{
 			var crc = 0xFFFFFFFF;

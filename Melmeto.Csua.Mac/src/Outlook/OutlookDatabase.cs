@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net.Mail;
 using System.Threading;
 using Melmeto.Csua.Mac.Properties;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 
@@ -35,7 +34,6 @@ namespace Melmeto.Csua.Mac.Outlook
         /// The same wrapper serves both the Outlook and the Outlook Hx database; the path selects
         /// which.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookDatabase(string path, ILogger<OutlookDatabase> logger, DbProviderFactory dbProviderFactory)
         {
             _logger = logger;

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Outlook
 {
@@ -18,7 +17,6 @@ namespace Melmeto.Csua.Mac.Outlook
         /// </summary>
         private long? _repliesOrForwards;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookDefaultSignatures()
         {
         }
@@ -30,14 +28,12 @@ namespace Melmeto.Csua.Mac.Outlook
         public long? NewMessage
         {
             get => _newMessage;
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set => _newMessage = value;
         }
 
         public long? RepliesOrForwards
         {
             get => _repliesOrForwards;
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set => _repliesOrForwards = value;
         }
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Melmeto.Csua.Mac.Download;
 
 namespace Melmeto.Csua.Mac.Outlook {
@@ -8,14 +7,13 @@ namespace Melmeto.Csua.Mac.Outlook {
     /// tracked separately for each profile.
     /// </summary>
     internal sealed class OutlookHxAccount : MailClientAddress {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookHxAccount() {
             ClientType = ClientType.MacOutlook;
             WrittenSignatures = new Dictionary<OutlookProfile, IReadOnlyCollection<OutlookSignature>>();
         }
 
         public override ClientType ClientType {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         /// <summary>
@@ -23,7 +21,7 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// profile it appears in.
         /// </summary>
         public IDictionary<OutlookProfile, IReadOnlyCollection<OutlookSignature>> WrittenSignatures {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Mail;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Melmeto.Csua.Mac.PropertyList;
 using Melmeto.Csua.Mac.PropertyList.Heirarchial;
@@ -25,7 +24,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         private readonly IOutlookPaths _paths;
         private readonly IPListEditor _pListEditor;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookHxAccountLoader(ILogger<OutlookHxAccountLoader> logger, IOutlookPaths paths,
                                       IPListEditor pListEditor) {
             _logger = logger;
@@ -33,7 +31,6 @@ namespace Melmeto.Csua.Mac.Outlook {
             _pListEditor = pListEditor;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static OutlookHxAccountLoader() {
             KeyRegex = new Regex(@"^(?<address>[^\s@]+@[^\s@]+?)_(?:ActiveSyncExchange|Imap|Pop|O365)_HxS$",
                 RegexOptions.Compiled | RegexOptions.IgnoreCase);
@@ -43,7 +40,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// One account per Hx account address named in Outlook's preferences; none when there are
         /// no preferences.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public IReadOnlyCollection<OutlookHxAccount> GetAccounts() {
             var preferencesPath = _paths.GetOutlookPreferencesPath();
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Melmeto.Csua.Mac.Download;
 
 namespace Melmeto.Csua.Mac.Outlook {
@@ -20,7 +19,7 @@ namespace Melmeto.Csua.Mac.Outlook {
         private IReadOnlyCollection<OutlookSignature> _writtenSignatures;
 
         public override ClientType ClientType {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         /// <summary>
@@ -28,7 +27,7 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// property.
         /// </summary>
         public int RecordId {
-            [MethodImpl(MethodImplOptions.NoInlining)] set {
+            set {
                 _recordId = value;
             }
         }
@@ -38,19 +37,18 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// </summary>
         public string RelativePath {
             get => _relativePath;
-            [MethodImpl(MethodImplOptions.NoInlining)] set {
+            set {
                 _relativePath = value;
             }
         }
 
         public IReadOnlyCollection<OutlookSignature> WrittenSignatures {
             get => _writtenSignatures;
-            [MethodImpl(MethodImplOptions.NoInlining)] set {
+            set {
                 _writtenSignatures = value;
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookMailAccount() {
             ClientType = ClientType.MacOutlook;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
@@ -24,7 +23,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         private readonly long _version;
         private readonly Dictionary<Tag, byte[]> _versions;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookMailAccountFile(string absolutePath, ITime time) {
             _absolutePath = absolutePath;
             _time = time;
@@ -53,21 +51,20 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// as well as numbers.
         /// </summary>
         public int? DefaultNew {
-            [MethodImpl(MethodImplOptions.NoInlining)] set => SetIntProperty(Tag.DefaultNew, value);
+            set => SetIntProperty(Tag.DefaultNew, value);
         }
 
         /// <summary>
         /// The same value covers both replies and forwards.
         /// </summary>
         public int? DefaultReply {
-            [MethodImpl(MethodImplOptions.NoInlining)] set => SetIntProperty(Tag.DefaultReply, value);
+            set => SetIntProperty(Tag.DefaultReply, value);
         }
 
         /// <summary>
         /// Nothing is written to disk until Save is called; setting properties alone changes only
         /// memory.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Save() {
             var properties = new Dictionary<Tag, byte[]>(_properties) {
                 [Tag.Version] = BitConverter.GetBytes(_version + 1),
@@ -84,7 +81,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// A number sets the property, null removes it; either way the property's version goes up
         /// and the modified time becomes now.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetIntProperty(Tag tag, int? value) {
             if (value is int number) {
                 _properties[tag] = BitConverter.GetBytes(number);

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.Extensions.Logging;
 using static System.Environment;
 using static System.IO.Path;
@@ -9,7 +8,6 @@ namespace Melmeto.Csua.Mac.Outlook {
     /// Supplies the Outlook locations that the profile and account loaders build their paths from.
     /// </summary>
     internal sealed class OutlookPaths : IOutlookPaths {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookPaths() {
             _home = GetEnvironmentVariable("HOME") ?? string.Empty;
         }
@@ -19,16 +17,13 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// <summary>
         /// Outlook's own preferences, where its Hx accounts are listed.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetOutlookPreferencesPath()
             => Combine(_home, "Library", "Containers", "com.microsoft.Outlook", "Data", "Library", "Preferences",
                 "com.microsoft.Outlook.plist");
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetOutlookProfilesPath()
             => Combine(_home, "Library", "Group Containers", "UBF8T346G9.Office", "Outlook", "Outlook 15 Profiles");
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public System.Collections.Generic.IReadOnlyCollection<string> GetProfilePaths()
             => System.IO.Directory.Exists(GetOutlookProfilesPath())
                 ? System.IO.Directory.GetDirectories(GetOutlookProfilesPath())

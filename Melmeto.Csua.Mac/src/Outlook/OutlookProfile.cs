@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using static System.IO.Path;
 
 namespace Melmeto.Csua.Mac.Outlook {
@@ -7,7 +6,6 @@ namespace Melmeto.Csua.Mac.Outlook {
     /// One Outlook profile on disk, with its database and the mail accounts read from it.
     /// </summary>
     internal sealed class OutlookProfile {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookProfile(string path, IOutlookDatabase database, IReadOnlyCollection<OutlookMailAccount> accounts) {
             ProfilePath = path;
             Database = database;
@@ -19,11 +17,11 @@ namespace Melmeto.Csua.Mac.Outlook {
         }
 
         public IReadOnlyCollection<OutlookMailAccount> Accounts {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public IOutlookDatabase Database {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         /// <summary>
@@ -31,23 +29,23 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// together if the profile moves.
         /// </summary>
         public string DataPath {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public string Name {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public string PreferencesPath {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public string ProfilePath {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public string SignaturesPath {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using Microsoft.Extensions.Logging;
 using static System.IO.Path;
 using static System.String;
@@ -19,7 +18,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// The database is created per profile by the factory rather than held here, so each
         /// profile gets its own.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookProfileLoader(IOutlookPaths paths, IOutlookDatabaseFactory databaseFactory,
                                     ILogger<OutlookProfileLoader> logger) {
             _paths = paths;
@@ -30,7 +28,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// <summary>
         /// One profile per folder that holds a database, with the accounts read from it.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public async System.Threading.Tasks.Task<System.Collections.Generic.IReadOnlyCollection<OutlookProfile>> LoadOutlookProfilesAsync(
             System.Threading.CancellationToken cancel) {
             var profiles = new System.Collections.Generic.List<OutlookProfile>();

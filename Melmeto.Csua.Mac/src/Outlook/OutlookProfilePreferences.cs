@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Net.Mail;
-using System.Runtime.CompilerServices;
 
 namespace Melmeto.Csua.Mac.Outlook {
     /// <summary>
@@ -12,10 +11,9 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// differently may not match.
         /// </summary>
         public Dictionary<MailAddress, OutlookDefaultSignatures> DefaultSignatures {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookProfilePreferences() {
             DefaultSignatures = new Dictionary<MailAddress, OutlookDefaultSignatures>();
         }

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Melmeto.Csua.Mac.Properties;
 using System.Net.Mail;
-using System.Runtime.CompilerServices;
 using Melmeto.Csua.Mac.Download;
 using Microsoft.Extensions.Logging;
 
@@ -20,7 +19,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         private readonly IOutlookProfilePreferencesEditor _preferencesEditor;
         private readonly ITime _time;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookSettingsWriter(ITime time, IOutlookProfilePreferencesEditor preferencesEditor,
                                      ILogger<OutlookSettingsWriter> logger) {
             _time = time;
@@ -57,7 +55,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// <summary>
         /// Applies the settings for a single mail account.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteDefaults(OutlookProfile profile, OutlookMailAccount account, SignatureOutlookSettings settings) {
             var accountFile = new OutlookMailAccountFile(Path.Combine(profile.DataPath, account.RelativePath), _time);
             var address = account.Address.Address;
@@ -72,7 +69,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// <summary>
         /// Handles the database accounts of a profile, one account at a time.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteDefaults(OutlookProfile profile, IReadOnlyCollection<OutlookMailAccount> mailAccounts) {
             foreach (var account in mailAccounts) {
                 if (account.TryGetDownloadResult(out var response) && response.Settings is not null) {
@@ -85,7 +81,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// Accounts of the other kind take their own overload because they track written signatures
         /// per profile.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteDefaults(OutlookProfile profile, IReadOnlyCollection<OutlookHxAccount> hxAccounts) {
             var updated = hxAccounts.Where(account => account.TryGetDownloadResult(out var response) && response.Settings is not null).ToList();
 

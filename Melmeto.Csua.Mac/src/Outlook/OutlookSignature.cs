@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using static System.IO.Path;
 
 namespace Melmeto.Csua.Mac.Outlook {
@@ -8,7 +7,6 @@ namespace Melmeto.Csua.Mac.Outlook {
     /// record id and relative path.
     /// </summary>
     internal sealed class OutlookSignature {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookSignature(OutlookProfile profile, string relativePath, int recordId, string name, string html,
                                 IReadOnlyCollection<OutlookAttachment> attachments, SignatureMetadata metadata) {
             Profile = profile;
@@ -26,30 +24,30 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// signature's profile.
         /// </summary>
         public string AbsolutePath {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         /// <summary>
         /// Images referenced by the HTML; they are written and deleted as separate files.
         /// </summary>
         public IReadOnlyCollection<OutlookAttachment> Attachments {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public string Html {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public SignatureMetadata Metadata {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public string Name {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public OutlookProfile Profile {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         /// <summary>
@@ -57,11 +55,11 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// data.
         /// </summary>
         public int RecordId {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
 
         public string RelativePath {
-            [MethodImpl(MethodImplOptions.NoInlining)] get;
+            get;
         }
     }
 }

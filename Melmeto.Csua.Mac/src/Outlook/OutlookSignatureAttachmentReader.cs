@@ -1,6 +1,5 @@
 using System.IO;
 using System.Net.Mail;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using MimeKit;
@@ -12,7 +11,6 @@ namespace Melmeto.Csua.Mac.Outlook {
     /// Reads a signature's image attachments back from their files on disk.
     /// </summary>
     internal sealed class OutlookSignatureAttachmentReader : IOutlookSignatureAttachmentReader {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookSignatureAttachmentReader() {
         }
 

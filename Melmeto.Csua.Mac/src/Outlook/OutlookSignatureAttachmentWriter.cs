@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Melmeto.Csua.Mac.Properties;
@@ -16,7 +15,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         private const int BlockTag = 1399275892;
         private readonly ILogger<OutlookSignatureAttachmentWriter> _logger;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookSignatureAttachmentWriter(ILogger<OutlookSignatureAttachmentWriter> logger) {
             _logger = logger;
         }
@@ -32,7 +30,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// <summary>
         /// Writes one attachment block to the stream, with its MIME part written separately.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Write(Stream stream, OutlookAttachment attachment) {
             using var mime = new MemoryStream();
             WriteMime(mime, attachment);
@@ -47,7 +44,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// One inline MIME part: the picture's type with its Mac type and creator, its content id,
         /// and the bytes in base64.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void WriteMime(Stream stream, OutlookAttachment attachment) {
             var part = new MimePart(ContentType.Parse(attachment.ContentType ?? "application/octet-stream")) {
                 Content = new MimeContent(new MemoryStream(attachment.Content ?? Array.Empty<byte>())),
@@ -65,7 +61,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// <summary>
         /// Takes absolute paths, so callers resolve them against the profile before calling.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DeleteSignatureAttachments(IReadOnlyCollection<string> attachmentAbsolutePaths) {
             foreach (var path in attachmentAbsolutePaths) {
                 _logger.LogInformation(Resources.DeletingFile, path);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Mail;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
@@ -25,7 +24,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         private readonly IOutlookSignatureAttachmentReader _attachmentReader;
         private readonly ILogger<OutlookSignatureFileReader> _logger;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookSignatureFileReader(ILogger<OutlookSignatureFileReader> logger,
                                           IOutlookSignatureAttachmentReader attachmentReader) {
             _logger = logger;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -19,7 +18,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         private readonly ILogger<OutlookSignatureFileWriter> _logger;
         private readonly ITime _time;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OutlookSignatureFileWriter(ITime time, ILogger<OutlookSignatureFileWriter> logger) {
             _time = time;
             _logger = logger;
@@ -59,7 +57,6 @@ namespace Melmeto.Csua.Mac.Outlook {
         /// Writes the signature's content to an already open stream; the caller owns and closes the
         /// stream.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void Write(Stream stream, OutlookSignature signature) {
             var attachments = signature.Attachments ?? Array.Empty<OutlookAttachment>();
             var properties = new Dictionary<Tag, byte[]> {
