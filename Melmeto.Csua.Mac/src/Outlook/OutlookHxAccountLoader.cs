@@ -5,7 +5,7 @@ using System.Linq;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
 using Melmeto.Csua.Mac.PropertyList;
-using Melmeto.Csua.Mac.PropertyList.Heirarchial;
+using Melmeto.Csua.Mac.PropertyList.Hierarchical;
 using Microsoft.Extensions.Logging;
 using static System.IO.Path;
 

@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-namespace Melmeto.Csua.Mac.PropertyList.Heirarchial
+namespace Melmeto.Csua.Mac.PropertyList.Hierarchical
 {
     /// <summary>
     /// Walks a property list's whole tree, whatever dicts and arrays nest its values.
     /// </summary>
-    internal static class HeirarchialPListExtensions
+    internal static class HierarchicalPListExtensions
     {
         /// <summary>
         /// The text of every key and string in the list, in document order.
