@@ -84,12 +84,10 @@ namespace Melmeto.Csua.Mac.Auth
             
             // Both branches always go through the interactive flow; the authority is applied on
             // each call, not fixed on the application.
-            var result = account is not null
+            return account is not null
                 ? await _app.AcquireTokenInteractive(Scopes).WithAccount(account).WithAuthority(authority).ExecuteAsync(cancel)
                     .ConfigureAwait(false)
                 : await _app.AcquireTokenInteractive(Scopes).WithAuthority(authority).ExecuteAsync(cancel).ConfigureAwait(false);
-
-            return result;
         }
     }
 }

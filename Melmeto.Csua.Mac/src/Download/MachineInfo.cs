@@ -10,7 +10,7 @@ namespace Melmeto.Csua.Mac.Download
   {
     public MachineInfo(IMacInfo macInfo, IReadOnlyCollection<string> macAddresses)
     {
-      OperatingSystemVersion = macInfo.MacOsVersion.ToString();
+      OperatingSystemVersion = macInfo.MacOsVersion;
       OutlookVersion = macInfo.OutlookVersion;
       MacMailVersion = macInfo.MacMailVersion;
       // A null address list becomes empty, so MacAddresses is never null.

@@ -54,8 +54,7 @@ namespace Melmeto.Csua.Mac.MacMail
         {
             _plistEditor.Edit(accountsMap, file =>
             {
-                var @this = file.Descendants();
-                var keyString = from element in @this
+                var keyString = from element in file.Descendants()
                     where element.Name == "key" && (element.Value == signatureId.ToString()
                                                     || element.Value.IndexOf("key[string=\"" + signatureId + ")]",
                                                         StringComparison.Ordinal) >= 0)

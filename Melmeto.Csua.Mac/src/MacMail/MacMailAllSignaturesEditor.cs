@@ -60,10 +60,8 @@ namespace Melmeto.Csua.Mac.MacMail
         {
             _plistEditor.Edit(allSignatures, file =>
             {
-                var @this = file.Descendants();
-
                 // The key element is removed with the value dict after it.
-                var allSignaturesDictKeyString = from element in @this
+                var allSignaturesDictKeyString = from element in file.Descendants()
                     where element.Name == "key" && element.Value == signatureId.ToString()
                     select element;
 
