@@ -23,7 +23,7 @@ namespace Melmeto.Csua.Mac
         /// <summary>
         /// One hour, used as the fallback expiry.
         /// </summary>
-        private static readonly TimeSpan DefaultExpiry = TimeSpan.FromHours(1);
+        public static readonly TimeSpan DefaultExpiry = TimeSpan.FromHours(1);
 
         private readonly ClientOptions _clients;
         private readonly ISignatureDownloader _downloader;

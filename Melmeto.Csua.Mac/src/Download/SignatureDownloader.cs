@@ -68,7 +68,7 @@ namespace Melmeto.Csua.Mac.Download
                     // The next pass tries again; with no other schedule that is the default hour.
                     status = UpdateStatus.Postponed;
                     error = e;
-                    _logger.LogWarning(e, Resources.SignatureDownloadSkipped, address.Address, DateTime.Now.AddHours(1));
+                    _logger.LogWarning(e, Resources.SignatureDownloadSkipped, address.Address, DateTime.Now.Add(SignatureUpdater.DefaultExpiry));
                 }
                 catch (Exception e)
                 {

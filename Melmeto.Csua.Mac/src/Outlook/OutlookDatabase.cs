@@ -49,8 +49,6 @@ namespace Melmeto.Csua.Mac.Outlook
         /// </summary>
         private readonly string _dataPath;
 
-        private const int AttachmentBlockTag = 1399275892;
-
         public async Task<(DbConnection, DbTransaction)> BeginTransactionAsync(CancellationToken cancel)
         {
             var connection = await OpenAsync(cancel).ConfigureAwait(false);
@@ -141,14 +139,14 @@ namespace Melmeto.Csua.Mac.Outlook
 
             await using (var command = connection.CreateCommand(transaction,
                              "INSERT INTO Blocks (BlockID, BlockTag, PathToDataFile) VALUES (@blockId, @blockTag, @path)",
-                             ("@blockId", blockId), ("@blockTag", AttachmentBlockTag), ("@path", Encode(attachment.RelativePath))))
+                             ("@blockId", blockId), ("@blockTag", OutlookSignatureAttachmentWriter.BlockTag), ("@path", Encode(attachment.RelativePath))))
             {
                 await command.ExecuteNonQueryAsync(cancel).ConfigureAwait(false);
             }
 
             await using (var command = connection.CreateCommand(transaction,
                              "INSERT INTO Signatures_OwnedBlocks (Record_RecordID, BlockID, BlockTag) VALUES (@recordId, @blockId, @blockTag)",
-                             ("@recordId", signatureRecordId), ("@blockId", blockId), ("@blockTag", AttachmentBlockTag)))
+                             ("@recordId", signatureRecordId), ("@blockId", blockId), ("@blockTag", OutlookSignatureAttachmentWriter.BlockTag)))
             {
                 await command.ExecuteNonQueryAsync(cancel).ConfigureAwait(false);
             }

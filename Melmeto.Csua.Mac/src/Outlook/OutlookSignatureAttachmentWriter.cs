@@ -12,7 +12,7 @@ namespace Melmeto.Csua.Mac.Outlook {
     /// Writes signature image attachments as files and deletes the ones no longer needed.
     /// </summary>
     internal sealed class OutlookSignatureAttachmentWriter : IOutlookSignatureAttachmentWriter {
-        private const int BlockTag = 1399275892;
+        public const int BlockTag = 1399275892;
         private readonly ILogger<OutlookSignatureAttachmentWriter> _logger;
 
         public OutlookSignatureAttachmentWriter(ILogger<OutlookSignatureAttachmentWriter> logger) {
