@@ -27,15 +27,15 @@ namespace Melmeto.Csua.Mac.Backup
                 try
                 {
                     var backupPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(signaturePath).TrimEnd('/')), "Csua-Backup");
-                    var backupUri = Path.Combine(backupPath, $"{System.DateTime.Now:yyyyMMdd-HHmmss}.zip");
+                    var backupFile = Path.Combine(backupPath, $"{System.DateTime.Now:yyyyMMdd-HHmmss}.zip");
 
                     Directory.CreateDirectory(backupPath);
-                    using (ZipArchive zip = ZipFile.Open(backupUri, ZipArchiveMode.Create))
+                    using (ZipArchive zip = ZipFile.Open(backupFile, ZipArchiveMode.Create))
                     {
                         AddDirectoryToArchive(signaturePath, zip);
                     }
 
-                    _logging.LogInformation(Properties.Resources.SignaturesBackup, backupUri);
+                    _logging.LogInformation(Properties.Resources.SignaturesBackup, backupFile);
                 }
                 catch (System.Exception e)
                 {

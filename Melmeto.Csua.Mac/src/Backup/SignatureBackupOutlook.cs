@@ -44,16 +44,16 @@ namespace Melmeto.Csua.Mac.Backup
             string backupPath = Path.Combine(directoryInfo.FullName, "Csua-Backup");
             DateTime backupStartTime = DateTime.Now;
             string fileName = $"{backupStartTime:yyyyMMdd-HHmmss}.zip";
-            string backupUri = Path.Combine(backupPath, fileName);
+            string backupFile = Path.Combine(backupPath, fileName);
 
             // The folder must exist before the zip is opened for writing.
             Directory.CreateDirectory(backupPath);
-            using (ZipArchive zip = ZipFile.Open(backupUri, ZipArchiveMode.Create))
+            using (ZipArchive zip = ZipFile.Open(backupFile, ZipArchiveMode.Create))
             {
                 AddDirectoryToArchive(profilePath, zip);
             }
 
-            _logging.LogInformation(Properties.Resources.SignaturesBackup, backupUri);
+            _logging.LogInformation(Properties.Resources.SignaturesBackup, backupFile);
         }
 
         private static void AddDirectoryToArchive(string path, ZipArchive archive)

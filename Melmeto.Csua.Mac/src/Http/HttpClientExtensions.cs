@@ -20,14 +20,14 @@ namespace Melmeto.Csua.Mac.Http
     /// GETs the URI and reads the JSON reply as T; a non-success status throws HttpStatusCodeException.
     /// </summary>
     public static Task<T> GetAsync<T>(this HttpClient client, Uri uri, CancellationToken cancel)
-      => HttpExtensionsInternalAsync<T>(uri, client, cancel);
+      => GetInternalAsync<T>(uri, client, cancel);
 
     /// <summary>
     /// POSTs the content as JSON and reads the JSON reply as T; a non-success status throws
     /// HttpStatusCodeException.
     /// </summary>
     public static Task<T> PostAsync<T>(this HttpClient client, Uri uri, object content, CancellationToken cancel)
-      => HttpExtensionsInternalAsync<T>(uri, content, client, cancel);
+      => PostInternalAsync<T>(uri, content, client, cancel);
 
     /// <summary>
     /// Responses are read with this default-configured serializer, while request bodies go through
@@ -54,7 +54,7 @@ namespace Melmeto.Csua.Mac.Http
       }
     }
 
-    private static async Task<T> HttpExtensionsInternalAsync<T>(Uri uri, HttpClient client, CancellationToken cancel)
+    private static async Task<T> GetInternalAsync<T>(Uri uri, HttpClient client, CancellationToken cancel)
     {
       using (HttpRequestMessage request = new HttpRequestMessage(method: HttpMethod.Get, requestUri: uri))
       {
@@ -62,7 +62,7 @@ namespace Melmeto.Csua.Mac.Http
       }
     }
 
-    private static async Task<T> HttpExtensionsInternalAsync<T>(Uri uri, object content, HttpClient client, CancellationToken cancel)
+    private static async Task<T> PostInternalAsync<T>(Uri uri, object content, HttpClient client, CancellationToken cancel)
     {
       using (HttpRequestMessage request = new HttpRequestMessage(method: HttpMethod.Post, requestUri: uri))
       {
