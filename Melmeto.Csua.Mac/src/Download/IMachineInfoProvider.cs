@@ -1,4 +1,3 @@
-
 namespace Melmeto.Csua.Mac.Download
 {
     /// <summary>

@@ -1,4 +1,3 @@
-
 namespace Melmeto.Csua.Mac.Outlook
 {
     /// <summary>
